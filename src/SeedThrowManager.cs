@@ -1,0 +1,45 @@
+using UnityEngine;
+
+public class SeedThrowManager : MonoBehaviour
+{
+    Launcher[] Launchers;
+
+    internal void MStart()
+    {
+        FindLaunchers();
+    }
+
+
+    public Transform launcherParent;
+
+    void FindLaunchers()
+    {
+        int i = 0;
+        // Sized to all children, while only SeedThrow-tagged ones fill it from index 0.
+        Launchers = new Launcher[launcherParent.childCount];
+        foreach (Transform _F in launcherParent)
+        {
+            if (_F.tag == "SeedThrow")
+            {
+                Launchers[i] = _F.GetComponent<Launcher>();
+                Launchers[i].MStart();
+                i++;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Returns the first launcher that is not active, or null when all are busy.
+    /// </summary>
+    internal Launcher FindAvailableLauncher()
+    {
+        for (int i = 0; i < Launchers.Length; i++)
+        {
+            if (!Launchers[i].isActive)
+            {
+                return Launchers[i];
+            }
+        }
+        return null;
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ShapeNumbers : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}
