@@ -179,7 +179,7 @@ public class CannonFire : MonoBehaviour
 
         if(lowerCell != null)
         {
-            if(lowerCell.gridState == GridCell.XType.MOVINGLEFT || lowerCell.gridState == GridCell.XType.MOVINGRIGHT)
+            if(lowerCell.gridState == (int)XManager.GridStateNumbers.Slide_Left || lowerCell.gridState == (int)XManager.GridStateNumbers.Slide_Right)
             {
                 return true;
             }

@@ -25,7 +25,7 @@ public class CrossPlatformSavingBtn : MonoBehaviour
     {
         // Only COPLETE sets the buttons and unsubscribes. Other results keep the callback, so a
         // later complete load still updates them.
-        if (del == AfterLoadResult.COPLETE)
+        if (del == AfterLoadResult.Success)
         {
             SetButtons();
             SaveOnlineDataControl.RemoveAfterLoad(Loaded);

@@ -82,10 +82,10 @@ public class GridLevel : MonoBehaviour
     {
         // SetJson must run before any Load method. Example: world 2, level "5" gives
         // "GridLevels/World2/Level_2_5". A missing asset leaves null and throws on ToString.
-        jsonString = Resources.Load("GridLevels/World" + lvl.WorldlD + "/Level_" + lvl.WorldlD + "_" + levelID) as TextAsset;
+        jsonString = Resources.Load("GridLevels/World" + lvl.worldId + "/Level_" + lvl.worldId + "_" + levelID) as TextAsset;
         itemData = JsonMapper.ToObject(jsonString.ToString());
 
-        string segLvl = "Segments/World" + lvl.WorldlD + "/Level_" + lvl.WorldlD + "_" + levelID;
+        string segLvl = "Segments/World" + lvl.worldId + "/Level_" + lvl.worldId + "_" + levelID;
         TextAsset SegmentLevels = Resources.Load(segLvl) as TextAsset;
         // Replaces the empty LevelSegments created in Awake.
         levelSegments = JsonMapper.ToObject<LevelSegments>(SegmentLevels.ToString()) as LevelSegments;

@@ -249,7 +249,7 @@ public class GridRestructure : MonoBehaviour {
                             xScipt.seedParentTransform.SetAsLastSibling();
                             slide.BackgroundScript.ActivateSlide();
                             LeanTween.cancel(xSnap.gameObject);
-                            xSnap.MoveToNewTarget(cellToSlideTo.background, xSlideTweenType, slideTweenDuration);
+                            xSnap.MoveToNewTarget(cellToSlideTo.background, xSlideTweenType, slideTweenDuration, 0);
                             if (xScipt.SnapScript_.MovingTween != null) {
                                 yield return new WaitForSeconds(slideTweenDuration * 0.7f);
                                 // When the seed is still tweening, the column above is reordered

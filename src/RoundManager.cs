@@ -317,7 +317,7 @@ public class RoundManager : MonoBehaviour
     internal void StartLevel()
     {
         // Input is blocked before the game mode passes the level.
-        _Game.GameInputMode = Swipe.GameInput.NoInput;
+        _Game.GameInputMode = Game.NEWROUNDPROCESS;
         GameControl.control._GMode.PassLevel();
     }
 
@@ -389,7 +389,7 @@ public class RoundManager : MonoBehaviour
         if(saveAnalytics)
             SaveAnalytics(true);
         _Game.RoundReady = false;
-        _Game.GameInputMode = Swipe.GameInput.NoInput;
+        _Game.GameInputMode = Game.NEWROUNDPROCESS;
         _Ruya[1]._Anim.SetBool("rewardSequence", true);
         // World 0 levels 0 and 1 skip the reward round and wait 1 s instead.
         if(chosenLevel.levelId>1 || chosenLevel.worldId>0)
@@ -437,7 +437,7 @@ public class RoundManager : MonoBehaviour
     internal void StartRoundReset()
     {
         StopAllCoroutines();
-        _Game.GameInputMode = Swipe.GameInput.NoInput;
+        _Game.GameInputMode = Game.NEWROUNDPROCESS;
         GameControl.control._GMode.PassLevel();
         _Game.RoundReady = false;
         StartCoroutine(DelayedSetRoundValues());

@@ -176,7 +176,7 @@ public class WorldManager : MonoBehaviour, SavingScript {
     void TestLoadedComplete(AfterLoadResult del, Dictionary<string, int[]> ranking) {
         Debug.Log("Completed");
         SaveOnlineDataControl.RemoveAfterLoad(TestLoadedComplete);
-        if (del == AfterLoadResult.Good) {
+        if (del == AfterLoadResult.Success) {
             CompareRanking(ranking);
             for (int i = 0; i < _Worlds.Length; i++) {
                 _Worlds[i]._LevelStatM_.LoggedInFromGame();

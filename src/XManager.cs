@@ -123,7 +123,7 @@ public class XManager : MonoBehaviour
 	internal void MStart()
 	{
         // Input stays paused through the whole build; M_Start turns it back on as its last step.
-        _Game.GameInputMode = GameInputModes.Paused;
+        _Game.GameInputMode = Game.PAUSED;
 
        
         _GridLevel.SetJson(_RM.LevelID, ref _RM.chosenLevel);
@@ -235,7 +235,7 @@ public class XManager : MonoBehaviour
         _GridLevel.LoadSegments();
         _ShuffleMan.FindGridSegments();
         yield return new WaitForEndOfFrame();
-        _Game.GameInputMode = GameInputModes.Playing;
+        _Game.GameInputMode = Game.PLAYERINPUT;
 	}
 
     IEnumerator Add_Showing_Xs()
@@ -2149,7 +2149,7 @@ public class XManager : MonoBehaviour
             lastColour = CellCombination[0].colourX;
         }
         _Game.previousMode = _Game.GameInputMode;
-        _Game.GameInputMode = GameInputModes.Paused;
+        _Game.GameInputMode = Game.PAUSED;
         // ApplyCBomb, ApplyCBonus and DoRoundReward wait on this flag, so removals do not overlap.
         shapeRemoving = true;
         yield return StartCoroutine(_GridRestructure.ShapeFound(CellCombination, fromSwiping));
@@ -2161,7 +2161,7 @@ public class XManager : MonoBehaviour
         // Drop targets are rebuilt before input returns, because the removal changed which cells
         // are free. Input is set to Playing, not to previousMode.
         FindAllFirstCells();
-        _Game.GameInputMode = GameInputModes.Playing;
+        _Game.GameInputMode = Game.PLAYERINPUT;
 
         if (checkedShuffling)
         {
