@@ -5,18 +5,20 @@ using UnityEngine.UI;
 
 public class BaseBTN : MonoBehaviour
 {
-    [SerializeField] Button _btn;
-    [SerializeField] Animator _Anim;
+    [SerializeField] protected Button _btn;
+    [SerializeField] protected Animator _Anim;
 
     Action method1;
     Action method2;
     
 
-    WorldManager.WorldBtnMode mode;
+    protected WorldManager.WorldBtnMode mode;
     internal void MStart(Action act1,Action act2)
     {
         // Each call adds another listener, so calling MStart twice makes one click fire "Pressed"
         // twice.
+        method1 = act1;
+        method2 = act2;
         _btn.onClick.AddListener(ButtonClicked);
 
     }
@@ -25,6 +27,7 @@ public class BaseBTN : MonoBehaviour
     void ButtonClicked()
     {
         _Anim.SetTrigger("Pressed");
+        if (mode == WorldManager.WorldBtnMode.World) method1(); else if (mode == WorldManager.WorldBtnMode.Level) method2();
 
     }
 

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// A colour's goal statue: the spirits of swiped seeds fly into its collider and count on its
+/// GoalCounter.
+/// </summary>
+public class SpiritCollider : MonoBehaviour
+{
+    [SerializeField] internal Collider2D _collider2d;
+    [SerializeField] internal GoalCounter _Goal;
+
+    private void Awake()
+    {
+        if (_collider2d == null)
+        {
+            _collider2d = GetComponent<Collider2D>();
+        }
+    }
+}
