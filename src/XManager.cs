@@ -1571,7 +1571,7 @@ public class XManager : MonoBehaviour
         GridCell getCell = null;
         getCell = GetCellViaDirection(ref getCell, ref cell, dir);
 
-        // When no steps have been taken yet, the first cell is accepted in any state.
+        // When no steps have been taken yet, the first cell is accepted in any seed state (glass too).
         if(shapeCount <= 0)
         {
             checkIsTrapped = false;
@@ -1579,7 +1579,8 @@ public class XManager : MonoBehaviour
 
         if (getCell != null)
         {
-            if(CheckCellIsAnAvailableType_AndInUse(getCell, false, checkIsTrapped))
+            // A shuffle places seeds in the cells returned, so a block, empty, rotation or slide cell is never one.
+            if(IsSeedDropAvailable(getCell.gridState) && CheckCellIsAnAvailableType_AndInUse(getCell, false, checkIsTrapped))
             {
                 return getCell;
             }

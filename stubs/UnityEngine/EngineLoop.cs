@@ -280,7 +280,11 @@ namespace UnityEngine
             DestroyDue();
             Action load = PendingLoad;
             PendingLoad = null;
-            load?.Invoke();
+            if (load != null)
+            {
+                load();
+                DestroyDue();
+            }
             Input.EndFrame();
             Time.frame++;
         }

@@ -21,7 +21,7 @@ namespace UnityEngine
 
         public static object FromJson(string json, Type type)
         {
-            object obj = Activator.CreateInstance(type, true);
+            object obj = New(type);
             Fill(obj, JsonNode.Parse(json) as JsonObject);
             return obj;
         }
@@ -108,6 +108,10 @@ namespace UnityEngine
             {
                 return Enum.ToObject(type, node.GetValue<long>());
             }
+            if (type == typeof(bool))
+            {
+                return node.GetValue<bool>();
+            }
             if (type.IsPrimitive)
             {
                 return System.Convert.ChangeType(node.GetValue<double>(), type);
@@ -130,9 +134,19 @@ namespace UnityEngine
                 }
                 return l;
             }
-            object obj = Activator.CreateInstance(type, true);
+            object obj = New(type);
             Fill(obj, node as JsonObject);
             return obj;
+        }
+
+        /// Like the engine, a class without a parameterless constructor is made without running one.
+        static object New(Type type)
+        {
+            if (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null)
+            {
+                return Activator.CreateInstance(type, true);
+            }
+            return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
         }
     }
 }

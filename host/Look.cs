@@ -1,0 +1,156 @@
+// The start's text screen: what the player would see, read from the scripts' own state and UI texts.
+// On the map: the world or level buttons; in a level: the grid (top row first), moves, goals, target shape, next colour.
+using System;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+public static class Look
+{
+    public static string Screen()
+    {
+        var sb = new StringBuilder();
+        sb.AppendLine("scene: " + SceneManager.GetActiveScene().name);
+        if (GUILayout.Buttons.Count > 0 && Object.FindObjectOfType<TestIntenseVibration>() != null)
+        {
+            sb.AppendLine("gui buttons: " + string.Join(" | ", GUILayout.Buttons));
+        }
+        WorldManager wm = Object.FindObjectOfType<WorldManager>();
+        XManager xm = Object.FindObjectOfType<XManager>();
+        if (xm != null && xm.GridCells.Count > 0)
+        {
+            Level(sb, xm);
+        }
+        else if (wm != null)
+        {
+            Map(sb, wm);
+        }
+        Messages(sb);
+        return sb.ToString();
+    }
+
+    static void Map(StringBuilder sb, WorldManager wm)
+    {
+        var worlds = (World[])Inspector.Get(wm, "_Worlds");
+        if (worlds == null)
+        {
+            sb.AppendLine("map: loading");
+            return;
+        }
+        var back = (WorldBackButton)Inspector.Get(wm, "backButton");
+        var selected = (World)Inspector.Get(wm, "selectedWorld");
+        if (back.Mode == WorldManager.WorldBtnMode.Level && selected != null)
+        {
+            sb.AppendLine("map: world " + selected.WorldNum + " levels");
+            LevelStat[] levels = selected._LevelStatM_.levels_;
+            for (int l = 0; l < levels.Length; l++)
+            {
+                LevelStat s = levels[l];
+                sb.Append("  level " + l + ": " + (selected.CheckLevelUnlocked(l) ? "unlocked" : "locked"));
+                sb.Append(s.levelAcheived ? ", completed" : "");
+                sb.Append(", stars " + s.numberOfStarsAchieved + " [" + string.Join(",", s.starValue ?? new List<int>()) + "]");
+                sb.AppendLine(selected._LevelStatM_.GetDream(l) != null ? ", dream" : "");
+            }
+        }
+        else
+        {
+            sb.AppendLine("map: worlds");
+            foreach (World w in worlds)
+            {
+                sb.AppendLine("  world " + w.WorldNum + ": " + (w.Unlocked ? "unlocked" : "locked") + ", " + (w.Purchased ? "purchased" : "not purchased")
+                    + ", completed " + w.WorldProgress + "/8");
+            }
+        }
+    }
+
+    static string Token(GridCell cell)
+    {
+        char state;
+        switch ((XManager.GridStateNumbers)cell.gridState)
+        {
+            case XManager.GridStateNumbers.Bubble: state = 'o'; break;
+            case XManager.GridStateNumbers.Empty: state = 'x'; break;
+            case XManager.GridStateNumbers.Block: state = '#'; break;
+            case XManager.GridStateNumbers.Glass_01: state = '1'; break;
+            case XManager.GridStateNumbers.Glass_02: state = '2'; break;
+            case XManager.GridStateNumbers.Glass_03: state = '3'; break;
+            case XManager.GridStateNumbers.Rotation_0: state = '@'; break;
+            case XManager.GridStateNumbers.Slide_Left: state = '<'; break;
+            case XManager.GridStateNumbers.Slide_Right: state = '>'; break;
+            default: state = ' '; break;
+        }
+        char seed = cell._X_ != null ? (char)('a' + cell._X_.colourX) : '.';
+        return state + seed.ToString();
+    }
+
+    static void Level(StringBuilder sb, XManager xm)
+    {
+        RoundManager rm = Object.FindObjectOfType<RoundManager>();
+        RoundManagerChecks rmc = rm.GetComponent<RoundManagerChecks>();
+        sb.AppendLine("level: world " + rm.WorldID + " level " + rm.LevelID + ", moves left " + rmc.swipeCount);
+        var grid = (GridLevel)Inspector.Get(xm, "_GridLevel");
+        sb.AppendLine("grid (top row first; seed colour a-d or '.', state: ' ' normal, o bubble, x empty, # block, 1-3 glass, @ rotation, < > slide):");
+        for (int r = grid.RowCount - 1; r >= 0; r--)
+        {
+            var row = new List<string>();
+            for (int c = 0; c < grid.ColCount; c++)
+            {
+                GridCell cell = grid.FindCell(r, c);
+                row.Add(cell == null ? "??" : Token(cell));
+            }
+            sb.AppendLine("  " + r + " |" + string.Join(" ", row) + "|");
+        }
+        Goal goal = Object.FindObjectOfType<Goal>();
+        if (goal != null && goal._Goals != null)
+        {
+            var goals = new List<string>();
+            for (int i = 0; i < goal._Goals.Length; i++)
+            {
+                var text = (Text)Inspector.Get(goal._Goals[i], "goalText");
+                goals.Add((char)('a' + i) + ": " + (goal._Goals[i].gameObject.activeInHierarchy ? text.text : "-"));
+            }
+            sb.AppendLine("goals: " + string.Join(", ", goals));
+        }
+        UITargetShape target = Object.FindObjectOfType<UITargetShape>();
+        if (target != null)
+        {
+            var name = (Text)Inspector.Get(target, "_ShapeName");
+            sb.AppendLine("target shape: " + (name != null && name.gameObject.activeInHierarchy ? name.text : "-"));
+        }
+        if (xm.showingXs.Count > 0)
+        {
+            sb.AppendLine("next colour: " + (char)('a' + xm.NextCol));
+        }
+    }
+
+    static void Messages(StringBuilder sb)
+    {
+        var open = new List<string>();
+        foreach (GameObject go in EngineLoop.LiveObjects())
+        {
+            Button b = go.GetComponent<Button>();
+            if (b != null && go.activeInHierarchy && b.interactable && b.transform.parent != null && b.transform.parent.tag != "World" && go.tag != "World")
+            {
+                open.Add(go.name);
+            }
+        }
+        sb.AppendLine("buttons: " + string.Join(", ", open));
+        GameGUI gui = Object.FindObjectOfType<GameGUI>();
+        if (gui != null && (bool)Inspector.Get(gui, "menuOpen"))
+        {
+            sb.AppendLine("menu: open (game paused)");
+        }
+        ErrorMessageInstance error = Object.FindObjectOfType<ErrorMessageInstance>();
+        if (error != null)
+        {
+            Text t = error.GetComponentInChildren<Text>();
+            if (t != null && t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text))
+            {
+                sb.AppendLine("message: " + t.text);
+            }
+        }
+    }
+}
