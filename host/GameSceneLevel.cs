@@ -56,13 +56,14 @@ public static class GameSceneLevel
         XManager xm = s.XManager;
         Transform xmT = xm.transform;
         GridLevel gridLevel = Scenes.Add<GridLevel>("GridLevel", xmT);
+        // The grid and the seeds on it sit in one holder, which the grid shake moves.
         Transform gridHolder = Scenes.UI("XGridHolder", xmT).transform;
-        gridHolder.localPosition = new Vector3(0f, -330f, 0f);
         GridLayoutGroup gridOne = Scenes.AddUI<GridLayoutGroup>("Grid", gridHolder);
+        gridOne.transform.localPosition = new Vector3(0f, -330f, 0f);
         gridOne.cellSize = new Vector2(CellSize, CellSize);
         gridOne.spacing = new Vector2(CellGap, CellGap);
         gridOne.constraintCount = 6;
-        Transform seedHolder = Scenes.UI("Xholder", xmT).transform;
+        Transform seedHolder = Scenes.UI("Xholder", gridHolder).transform;
         Transform startingPos = Scenes.UI("StartingPos", xmT).transform;
         startingPos.localPosition = new Vector3(0f, 1150f, 0f);
         Transform jumpToPos = Scenes.UI("JumpToPos", xmT).transform;
@@ -172,10 +173,11 @@ public static class GameSceneLevel
         }
         throwManager.launcherParent = launcherParent;
 
-        gridShake._Cam = cam.transform;
+        // Shakes the grid holder (in canvas pixels), not the camera the heroines' shakes move.
+        gridShake._Cam = gridHolder;
         gridShake.duration = 0.3f;
         gridShake.speed = 12f;
-        gridShake.magnitude = 0.04f;
+        gridShake.magnitude = 8f;
 
         // ---------------------------------------------------------------- round, score, stars
         RoundManager rm = s.RoundManager;
@@ -192,8 +194,8 @@ public static class GameSceneLevel
         Scenes.Set(s.RoundManagerChecks, "_RM", rm);
         s.RoundManagerChecks._SwipeCounter = swipeCounter;
 
-        BuildScore(s, ruya, goalFlowers, seedSprites);
-        BuildFlowerStars(s, ruya.inGame, seedSprites);
+        BuildScore(s, ruya, goalFlowers);
+        BuildFlowerStars(s, ruya.inGame);
 
         // ---------------------------------------------------------------- lines and the tutorial
         XLine line = BuildXLine(cam);
@@ -463,7 +465,7 @@ public static class GameSceneLevel
         a.AddTransition("Yawn", "Idle");
         a.AddTransition("tutExit", "Idle");
         a.AddBehaviour(new YawnTimer(), "Idle");
-        a.AddTransition("TutorialTrigger", "TutorialNext");
+        a.AddTransition("TutorialTrigger", "Idle");
         a.AddTransition("ExitWon", "ExitWon");
         a.AddTransition("ExitLost", "ExitLost");
         a.AddTransition("ExitToMenu", "ExitToMenu");
@@ -568,7 +570,7 @@ public static class GameSceneLevel
 
     // ==================================================================== score and the horn flowers
 
-    static void BuildScore(GameScene s, RuyaParts ruya, FlowerSpawnLogic[] goalFlowers, Sprite[] seedSprites)
+    static void BuildScore(GameScene s, RuyaParts ruya, FlowerSpawnLogic[] goalFlowers)
     {
         Score score = s.Score;
         Scenes.Set(score, "_Game", s.Game);
@@ -622,7 +624,7 @@ public static class GameSceneLevel
         score._RuyaPoints = points;
     }
 
-    static void BuildFlowerStars(GameScene s, RuyaInGame ruya, Sprite[] seedSprites)
+    static void BuildFlowerStars(GameScene s, RuyaInGame ruya)
     {
         Transform holder = Scenes.UI("FlowerStarHolder", s.Canvas).transform;
         var stars = new FlowerStar[3];

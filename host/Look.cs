@@ -143,6 +143,24 @@ public static class Look
         {
             sb.AppendLine("menu: open (game paused)");
         }
+        var sounds = new List<string>();
+        foreach (GameObject go in EngineLoop.LiveObjects())
+        {
+            AudioSource a = go.GetComponent<AudioSource>();
+            if (a != null && a.isPlaying && a.clip != null)
+            {
+                sounds.Add(go.name + ": " + a.clip.name + " at " + a.volume.ToString("0.00"));
+            }
+        }
+        if (sounds.Count > 0)
+        {
+            sb.AppendLine("sound: " + string.Join(", ", sounds));
+        }
+        CrossPlatformSavingBtn saving = Object.FindObjectOfType<CrossPlatformSavingBtn>();
+        if (saving != null && saving.tickImage.activeSelf)
+        {
+            sb.AppendLine("online: saved (tick)");
+        }
         ErrorMessageInstance error = Object.FindObjectOfType<ErrorMessageInstance>();
         if (error != null)
         {

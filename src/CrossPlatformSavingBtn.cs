@@ -23,7 +23,7 @@ public class CrossPlatformSavingBtn : MonoBehaviour
 
     void Loaded(AfterLoadResult del, Dictionary<string, int[]> ranking)
     {
-        // Only COPLETE sets the buttons and unsubscribes. Other results keep the callback, so a
+        // Only Success sets the buttons and unsubscribes. Other results keep the callback, so a
         // later complete load still updates them.
         if (del == AfterLoadResult.Success)
         {

@@ -84,7 +84,8 @@ public class RoundManagerChecks : MonoBehaviour
         yield return new WaitForEndOfFrame();
         yield return new WaitUntil(()=>Score.ReadyToCheckScore);
         yield return new WaitWhile(()=> _SwipeCounter.waitingForSwipeCounter > 0);
-        if (!acheivedLevel() && swipeCount<=0 && !_RM.tutorialMode)
+        // Several checks can be waiting at once (the last swipe, a shuffle): only the first starts the loss.
+        if (!_RM.IsInEndProcess && !acheivedLevel() && swipeCount<=0 && !_RM.tutorialMode)
             _RM.StartCoroutine(_RM.LevelFailed());
         yield return null;
     }

@@ -377,7 +377,9 @@ public class XManager : MonoBehaviour
                 if (organisedList[a].isActive || organisedList[a].gameObject.activeInHierarchy)
                 {
 
-                StartCoroutine(organisedList[a].RemoveTheX(false, 0f));
+                // The outro path: the critter plays its outro and lets its flower star go before EndLevel
+                // destroys it.
+                StartCoroutine(organisedList[a].RemoveTheX(false, 0f, false, true));
 
                        
                         if (shouldwait)

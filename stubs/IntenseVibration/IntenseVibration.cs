@@ -17,22 +17,22 @@ public class IntenseVibration
 
     public void Vibrate(long milliseconds)
     {
-        Console.WriteLine("Vibrate: " + milliseconds + " ms");
+        UnityEngine.Debug.Output("Vibrate: " + milliseconds + " ms");
     }
 
     public void Vibrate(long milliseconds, int intensity)
     {
-        Console.WriteLine("Vibrate: " + milliseconds + " ms, intensity " + intensity);
+        UnityEngine.Debug.Output("Vibrate: " + milliseconds + " ms, intensity " + intensity);
     }
 
     /// <summary>pattern: off and on times in ms, starting with an off time; repeat: the index to repeat from, -1 none.</summary>
     public void Vibrate(long[] pattern, int repeat)
     {
-        Console.WriteLine("Vibrate: pattern [" + string.Join(", ", pattern) + "] ms, repeat " + (repeat < 0 ? "none" : "from " + repeat));
+        UnityEngine.Debug.Output("Vibrate: pattern [" + string.Join(", ", pattern) + "] ms, repeat " + (repeat < 0 ? "none" : "from " + repeat));
     }
 
     public void Cancel()
     {
-        Console.WriteLine("Vibrate: cancel");
+        UnityEngine.Debug.Output("Vibrate: cancel");
     }
 }

@@ -25,7 +25,7 @@ namespace UnityEngine.Analytics
                     line.Append(kv.Key).Append('=').Append(kv.Value == null ? "null" : Convert.ToString(kv.Value, CultureInfo.InvariantCulture));
                 }
             }
-            Console.WriteLine(line.Append('}').ToString());
+            UnityEngine.Debug.Output(line.Append('}').ToString());
         }
     }
 }

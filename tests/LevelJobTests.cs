@@ -1,0 +1,67 @@
+// Jobs 4-12 and 16 of the design: a level from its start to its end, driven through the start's scenes and
+// commands as a player would (taps, swipes, clicks, frames).
+using System.Linq;
+using Xunit;
+
+public class LevelJobTests
+{
+    /// World 0 level 0 is the first tutorial: a throw into column 2, then the highlighted line, then free play.
+    static Play TutorialLevel()
+    {
+        var play = new Play();
+        play.Do("wait 6", "click 0", "wait 2", "click 0", "wait 12");
+        return play;
+    }
+
+    static string Row(string screen, int row)
+    {
+        return screen.Split('\n').First(l => l.StartsWith("  " + row + " |"));
+    }
+
+    [Fact]
+    public void StartingALevelShowsGridGoalsMovesAndShape()
+    {
+        using var play = TutorialLevel();
+        string screen = play.Screen();
+        Assert.Contains("level: world 0 level 0, moves left 5", screen);
+        Assert.Equal("  0 | a  a  .  b|", Row(screen, 0).TrimEnd());
+        Assert.Contains("goals: a: 3, b: 2", screen);
+        Assert.Contains("target shape: 3Line", screen);
+    }
+
+    [Fact]
+    public void TapThrowsTheNextSeedIntoThatColumn()
+    {
+        using var play = TutorialLevel();
+        Assert.Contains("next colour: a", play.Screen());
+        play.Do("tap 3 2", "wait 3");
+        Assert.Equal("  0 | a  a  a  b|", Row(play.Screen(), 0).TrimEnd());
+        Assert.Contains("next colour: b", play.Screen());
+    }
+
+    [Fact]
+    public void SwipingTheShapeRemovesSeedsAndLowersGoalsAndMoves()
+    {
+        using var play = TutorialLevel();
+        play.Do("tap 3 2", "wait 3", "swipe 0,0 0,1 0,2", "wait 4");
+        string screen = play.Screen();
+        Assert.Contains("moves left 4", screen);
+        Assert.Equal("  0 | b  b  .  b|", Row(screen, 0).TrimEnd());
+        Assert.Equal("  1 | .  .  .  a|", Row(screen, 1).TrimEnd());
+        Assert.Contains("target shape: Dash", screen);
+    }
+
+    [Fact]
+    public void TutorialLeadsToAWinThatUnlocksTheNextLevelAndIsSaved()
+    {
+        using var play = TutorialLevel();
+        play.Do("tap 3 2", "wait 3", "swipe 0,0 0,1 0,2", "wait 4", "swipe 0,0 0,1", "wait 10");
+        Assert.Contains(play.Lines, l => l.StartsWith("Analytics: TutorialComplete"));
+        string map = play.Screen();
+        Assert.Contains("level 0: unlocked, completed", map);
+        Assert.Contains("level 1: unlocked", map);
+        play.Restart();
+        play.Do("wait 6", "click 0", "wait 2");
+        Assert.Contains("level 0: unlocked, completed", play.Screen());
+    }
+}

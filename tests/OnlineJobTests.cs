@@ -1,0 +1,35 @@
+// Job 14 of the design: log in, the online save, and the merge of online stars into the map.
+using Firebase.Database;
+using Xunit;
+
+public class OnlineJobTests
+{
+    static string Server(string path)
+    {
+        return FirebaseDatabase.DefaultInstance.GetReference(path).GetValueAsync().Result.GetRawJsonValue();
+    }
+
+    [Fact]
+    public void LogInSavesProgressOnlineAndMergesOnlineStarsAfterAReset()
+    {
+        using var play = new Play();
+        play.Do("wait 6", "click LoginBtn", "wait 3");
+        Assert.Contains("online: saved (tick)", play.Screen());
+        string user = Firebase.Auth.FirebaseAuth.DefaultInstance.CurrentUser.UserId;
+
+        play.Do("click 0", "wait 2", "click 0", "wait 12", "tap 3 2", "wait 3", "swipe 0,0 0,1 0,2", "wait 4", "swipe 0,0 0,1", "wait 10");
+        Assert.Equal("0", Server("users/" + user + "/world"));
+        Assert.Equal("0", Server("users/" + user + "/level"));
+        Assert.Equal("[-1,-1,-1]", Server("users/" + user + "/flowers/world0/level0/rank"));
+
+        // Stars this player won on another device.
+        FirebaseDatabase.DefaultInstance.GetReference("users/" + user + "/flowers/world0/level0/rank").SetRawJsonValueAsync("[2,-1,1]").Wait();
+        play.Do("click BackBtn", "wait 2", "click MenuBtn", "click MoreBtn", "click ResetBtn", "wait 6");
+        play.Do("click 0", "wait 2");
+        Assert.Contains("level 0: unlocked, stars 0", play.Screen());
+
+        play.Do("click BackBtn", "wait 2", "click LoginBtn", "wait 4", "click 0", "wait 2");
+        Assert.Contains("level 0: unlocked, completed, stars 2 [2,-1,1]", play.Screen());
+        Assert.Contains("level 1: unlocked", play.Screen());
+    }
+}
