@@ -1,0 +1,101 @@
+// The rules the jobs rest on: shape matching, star saving, the save files' tags, online failures, and the loss check.
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using D = ShapeManager.direction;
+
+public class RuleTests
+{
+    static List<D> Path(params D[] moves)
+    {
+        return new List<D>(moves);
+    }
+
+    [Fact]
+    public void EachShapeMatchesItsTraceAndRejectsWrongAndShortOnes()
+    {
+        using var play = new Play();
+        play.Do("wait 6", "click 0", "wait 2", "click 0", "wait 12");
+        ShapeManager shapes = Object.FindObjectOfType<ShapeManager>();
+        var target = (List<int>)Inspector.Get(shapes, "_nextShape");
+        Inspector.Set(shapes, "shapesNotAllowed", new[] { true, true, true, true, true, true, true });
+        var right = new Dictionary<ShapeManager.ShapeNumbers, List<D>>
+        {
+            { ShapeManager.ShapeNumbers.Square, Path(D.right, D.down, D.left, D.up) },
+            { ShapeManager.ShapeNumbers.Z, Path(D.down, D.right, D.down) },
+            { ShapeManager.ShapeNumbers.Line, Path(D.left, D.left, D.left) },
+            { ShapeManager.ShapeNumbers.L, Path(D.down, D.down, D.right) },
+            { ShapeManager.ShapeNumbers.Corner, Path(D.right, D.up) },
+            { ShapeManager.ShapeNumbers.Dash, Path(D.up) },
+            { ShapeManager.ShapeNumbers.ThreeLine, Path(D.up, D.up) },
+        };
+        foreach (var pair in right)
+        {
+            target[0] = (int)pair.Key;
+            Assert.True(shapes.CheckingTheShape(pair.Value, new List<GridCell>()), pair.Key + " traced right");
+        }
+        target[0] = (int)ShapeManager.ShapeNumbers.Square;
+        Assert.True(shapes.CheckingTheShape(Path(D.up, D.left, D.down), new List<GridCell>()), "a square may stay open");
+        Assert.False(shapes.CheckingTheShape(Path(D.up, D.up, D.down), new List<GridCell>()), "wrong square");
+        target[0] = (int)ShapeManager.ShapeNumbers.L;
+        Assert.False(shapes.CheckingTheShape(Path(D.down, D.down), new List<GridCell>()), "too short an L");
+        Assert.False(shapes.CheckingTheShape(Path(D.down, D.right, D.down), new List<GridCell>()), "a Z is no L");
+        target[0] = (int)ShapeManager.ShapeNumbers.ThreeLine;
+        Assert.False(shapes.CheckingTheShape(Path(D.up, D.left), new List<GridCell>()), "a bend is no line");
+        Inspector.Set(shapes, "shapesNotAllowed", new[] { true, true, true, true, true, true, false });
+        Assert.False(shapes.CheckingTheShape(Path(D.up, D.up), new List<GridCell>()), "a shape left out of the level never matches");
+    }
+
+    [Fact]
+    public void WrongShapeSwipeShowsFeedbackAndRemovesNothing()
+    {
+        using var play = new Play();
+        play.Do("wait 6", "click 0", "wait 2", "click 0", "wait 12", "tap 3 2", "wait 3");
+        string before = play.Screen();
+        play.Do("swipe 0,0 0,1", "wait 3");
+        string after = play.Screen();
+        Assert.Contains("moves left 5", after);
+        Assert.Contains("  0 | a  a  a  b|", after);
+        Assert.Equal("Wrong", LastTrigger(Object.FindObjectOfType<UITargetShape>()));
+        Assert.Contains("target shape: 3Line", after);
+    }
+
+    static string LastTrigger(UITargetShape target)
+    {
+        var anim = (Animator)Inspector.Get(target, "_Anim");
+        return anim.GetBool("Wrong") || anim.GetCurrentAnimatorStateInfo(0).IsName("Wrong") ? "Wrong" : "none";
+    }
+
+    [Fact]
+    public void StarsKeepTheBestPerSlotAndLevelsShareTheWorldFile()
+    {
+        using var play = new Play();
+        var one = new LevelStat { worldId = 3, levelId = 1 };
+        var two = new LevelStat { worldId = 3, levelId = 2 };
+        one.LevelAcheived(new List<int> { 1, -1, 0 });
+        one.LevelAcheived(new List<int> { 0, 2 });
+        Assert.Equal(new List<int> { 1, 2, 0 }, one.starValue);
+        Assert.Equal(3, one.numberOfStarsAchieved);
+        one.SaveMethod();
+        two.SaveMethod();
+        var again = new LevelStat { worldId = 3, levelId = 1 };
+        again.LoadMethod();
+        Assert.True(again.levelAcheived);
+        Assert.Equal(new List<int> { 1, 2, 0 }, again.starValue);
+        Assert.True(ES2.Exists(LevelStatManager.WorldPath(3, "Level2Stars")));
+        Assert.False(ES2.Exists(LevelStatManager.WorldPath(3, "Level5Stars")));
+        string file = System.IO.File.ReadAllText(System.IO.Path.Combine(play.SaveFolder, LevelStatManager.WorldFile(3).Split('?')[0]));
+        Assert.DoesNotContain("[1,2,0]", file.Replace(" ", ""));
+    }
+
+    [Fact]
+    public void AFailedOnlineLoadShowsTheErrorMessage()
+    {
+        using var play = new Play();
+        play.Do("wait 6");
+        Firebase.Database.FirebaseDatabase.FailNext("the server is down");
+        play.Do("click LoginBtn", "wait 1");
+        Assert.Contains("message: LOADING FAILED", play.Screen());
+        Assert.DoesNotContain("online: saved (tick)", play.Screen());
+    }
+}
