@@ -64,4 +64,30 @@ public class LevelJobTests
         play.Do("wait 6", "click 0", "wait 2");
         Assert.Contains("level 0: unlocked, completed", play.Screen());
     }
+
+    [Fact]
+    public void KeysSkipTheShapeAndShuffle()
+    {
+        using var play = TutorialLevel();
+        play.Do("key i", "wait 1");
+        Assert.Contains("target shape: Dash", play.Screen());
+        play.Do("key space", "wait 4");
+        Assert.Contains(play.Lines, l => l == "Debug.Log: Space pressed");
+        Assert.Contains("moves left 4", play.Screen());
+    }
+
+    [Fact]
+    public void MenuPausesRestartsAndLeavesToTheMap()
+    {
+        using var play = TutorialLevel();
+        play.Do("tap 3 2", "wait 3", "click MenuBtn", "wait 1");
+        Assert.Contains("menu: open (game paused)", play.Screen());
+        play.Do("click CloseMenuBtn", "wait 1");
+        Assert.DoesNotContain("menu: open", play.Screen());
+        play.Do("click MenuBtn", "wait 1", "click RestartBtn", "wait 12");
+        Assert.Contains("  0 | a  a  .  b|", play.Screen());
+        Assert.Contains("moves left 5", play.Screen());
+        play.Do("tap 3 2", "wait 3", "click MenuBtn", "wait 1", "click WorldBtn", "wait 8");
+        Assert.Contains("map: world 0 levels", play.Screen());
+    }
 }
