@@ -90,4 +90,21 @@ public class LevelJobTests
         play.Do("tap 3 2", "wait 3", "click MenuBtn", "wait 1", "click WorldBtn", "wait 8");
         Assert.Contains("map: world 0 levels", play.Screen());
     }
+
+    [Fact]
+    public void OutOfMovesTheLevelIsLostAndTheLevelViewReturns()
+    {
+        using var play = new Play();
+        play.CompleteLevels(0, 2);
+        play.Do("click 0", "wait 2", "click 2", "wait 12");
+        Assert.Contains("level: world 0 level 2, moves left 13", play.Screen());
+        for (int i = 0; i < 13; i++)
+        {
+            play.Do("key space", "wait 3");
+        }
+        play.Do("wait 10");
+        Assert.Contains(play.Lines, l => l.StartsWith("Analytics: LevelFail") || l.StartsWith("Analytics: LevelLose"));
+        Assert.Contains("map: world 0 levels", play.Screen());
+        Assert.Contains("level 2: unlocked, stars 0", play.Screen());
+    }
 }

@@ -69,6 +69,22 @@ public sealed class Play : IDisposable
         }
     }
 
+    /// Marks the first levels of a world won through the game's own save code, then starts again: a player
+    /// who has come that far.
+    public void CompleteLevels(int world, int count)
+    {
+        Do("wait 6");
+        var worlds = (World[])Inspector.Get(UnityEngine.Object.FindObjectOfType<WorldManager>(), "_Worlds");
+        LevelStatManager levels = worlds[world]._LevelStatM_;
+        for (int l = 0; l < count; l++)
+        {
+            levels.levels_[l].levelAcheived = true;
+        }
+        levels.SaveMethod();
+        Restart();
+        Do("wait 6");
+    }
+
     public string Screen()
     {
         return Look.Screen();
