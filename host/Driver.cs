@@ -152,7 +152,19 @@ public static class Driver
         }
         if (button == null)
         {
-            throw new ArgumentException("no visible button " + name);
+            // Not a button: a pointer press on the object (the heroine and the goal statues take taps this way).
+            GameObject target = GameObject.Find(name);
+            if (target == null)
+            {
+                throw new ArgumentException("no visible button " + name);
+            }
+            EngineLoop.RunOnLoop(() =>
+            {
+                UnityEngine.EventSystems.Pointer.Down(target);
+                UnityEngine.EventSystems.Pointer.Up(target);
+                UnityEngine.EventSystems.Pointer.Click(target);
+            });
+            return;
         }
         bool ran = false;
         EngineLoop.RunOnLoop(() => ran = button.Press());

@@ -143,6 +143,21 @@ public static class Look
         {
             sb.AppendLine("menu: open (game paused)");
         }
+        foreach (RUYA heroine in new RUYA[] { Object.FindObjectOfType<RuyaInGame>(), Object.FindObjectOfType<RuyaInWorld>() })
+        {
+            var anim = heroine == null ? null : (Animator)Inspector.Get(heroine, "_Anim");
+            if (anim != null && anim.gameObject.activeInHierarchy)
+            {
+                int onHorn = 0;
+                foreach (Flower f in heroine.GetComponentsInChildren<Flower>())
+                {
+                    onHorn += f.isOnHorn ? 1 : 0;
+                }
+                sb.AppendLine("heroine (" + heroine.GetType().Name + "): " + anim.GetCurrentAnimatorStateInfo(0).Name + " / " + anim.GetCurrentAnimatorStateInfo(1).Name
+                    + ", flowers on the horn " + onHorn);
+                break;
+            }
+        }
         var sounds = new List<string>();
         foreach (GameObject go in EngineLoop.LiveObjects())
         {

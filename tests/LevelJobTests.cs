@@ -107,4 +107,15 @@ public class LevelJobTests
         Assert.Contains("map: world 0 levels", play.Screen());
         Assert.Contains("level 2: unlocked, stars 0", play.Screen());
     }
+
+    [Fact]
+    public void TappingTheHeroineAnimatesHerAndScoredSeedsBlossomOnHerHorn()
+    {
+        using var play = TutorialLevel();
+        Assert.Contains("heroine (RuyaInGame): Idle / , flowers on the horn 0", play.Screen());
+        play.Do("click Ruya");
+        Assert.Contains("heroine (RuyaInGame): Idle / Tapped", play.Screen());
+        play.Do("tap 3 2", "wait 3", "swipe 0,0 0,1 0,2", "wait 4");
+        Assert.Contains("flowers on the horn 3", play.Screen());
+    }
 }

@@ -30,6 +30,9 @@ namespace UnityEngine
         {
             return name == stateName;
         }
+
+        /// The state's name, for the start's text screen.
+        internal string Name { get { return name; } }
     }
 
     public class Animator : Behaviour
