@@ -118,4 +118,18 @@ public class LevelJobTests
         play.Do("tap 3 2", "wait 3", "swipe 0,0 0,1 0,2", "wait 4");
         Assert.Contains("flowers on the horn 3", play.Screen());
     }
+
+    [Fact]
+    public void ASeedInABubbleGivesThreeMovesWhenSwiped()
+    {
+        using var play = new Play();
+        play.CompleteLevels(0, 4);
+        play.Do("click 0", "wait 2", "click 4", "wait 12");
+        Assert.Equal("  2 | .  . o. o.  .  .|", Row(play.Screen(), 2).TrimEnd());
+        play.Do("tap 5 0", "wait 3", "tap 5 1", "wait 3", "tap 5 3", "wait 3", "key i", "wait 1");
+        Assert.Contains("target shape: Dash", play.Screen());
+        Assert.Contains("moves left 15", play.Screen());
+        play.Do("swipe 2,3 1,3", "wait 4");
+        Assert.Contains("moves left 17", play.Screen());
+    }
 }

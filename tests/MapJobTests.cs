@@ -69,4 +69,18 @@ public class MapJobTests
             Assert.Contains("Vibrate 200ms", screen.Screen());
         }
     }
+
+    [Fact]
+    public void ResetGameClearsTheSavedProgress()
+    {
+        using var play = new Play();
+        play.CompleteLevels(0, 2);
+        play.Do("click 0", "wait 2");
+        Assert.Contains("level 1: unlocked, completed", play.Screen());
+        play.Do("click BackBtn", "wait 2", "click MenuBtn", "click MoreBtn", "click ResetBtn", "wait 6");
+        play.Restart();
+        play.Do("wait 6", "click 0", "wait 2");
+        Assert.Contains("level 0: unlocked, stars 0", play.Screen());
+        Assert.Contains("level 1: locked", play.Screen());
+    }
 }
