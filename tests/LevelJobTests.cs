@@ -132,4 +132,28 @@ public class LevelJobTests
         play.Do("swipe 2,3 1,3", "wait 4");
         Assert.Contains("moves left 17", play.Screen());
     }
+
+    [Fact]
+    public void RotationTurnsItsNeighboursAndSlidesMoveSeedsSideways()
+    {
+        using var play = new Play();
+        UnityEngine.Purchasing.UnityPurchasing.SetPaidForTests(true);
+        play.Do("wait 6", "click 2", "wait 2", "click UnlockBtn", "wait 2");
+        play.CompleteLevels(0, 8);
+        play.CompleteLevels(1, 8);
+        play.CompleteLevels(2, 8);
+        play.Do("click 3", "wait 2", "click 0", "wait 12");
+        Assert.Equal("  1 | c  a  b @.  c|", Row(play.Screen(), 1).TrimEnd());
+        play.Do("tap 1 3", "wait 3");
+        string turned = play.Screen();
+        Assert.Equal("  2 | b  b  .  b  b|", Row(turned, 2).TrimEnd());
+        Assert.Equal("  1 | c  a  a @.  a|", Row(turned, 1).TrimEnd());
+        Assert.Equal("  0 | b  c  b  c  c|", Row(turned, 0).TrimEnd());
+
+        play.Do("click MenuBtn", "wait 1", "click WorldBtn", "wait 8", "click BackBtn", "wait 2", "click 2", "wait 2", "click 0", "wait 12");
+        Assert.Equal("  1 | c  c  c  b  . <.|", Row(play.Screen(), 1).TrimEnd());
+        play.Do("tap 5 5", "wait 4");
+        Assert.Equal("  1 | c  c  c  b  b <.|", Row(play.Screen(), 1).TrimEnd());
+        Assert.Equal("  0 | b  c  a  c  b x.|", Row(play.Screen(), 0).TrimEnd());
+    }
 }
