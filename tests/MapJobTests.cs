@@ -83,4 +83,17 @@ public class MapJobTests
         Assert.Contains("level 0: unlocked, stars 0", play.Screen());
         Assert.Contains("level 1: locked", play.Screen());
     }
+
+    [Fact]
+    public void AWorldWithEveryLevelDoneUnlocksTheNextOnlyWhenPurchased()
+    {
+        using var play = new Play();
+        play.CompleteLevels(0, 7);
+        Assert.Contains("world 1: locked, purchased", play.Screen());
+        play.CompleteLevels(0, 8);
+        Assert.Contains("world 0: unlocked, purchased, completed 8/8", play.Screen());
+        Assert.Contains("world 1: unlocked, purchased", play.Screen());
+        play.CompleteLevels(1, 8);
+        Assert.Contains("world 2: locked, not purchased", play.Screen());
+    }
 }
