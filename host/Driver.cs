@@ -40,7 +40,7 @@ public static class Driver
                 Hold(Int(a[1]), Int(a[2]), Num(a[3]));
                 break;
             case "drag":
-                Swipe(new[] { (Int(a[1]), Int(a[2])), (Int(a[3]), Int(a[4])) });
+                Drag(Int(a[1]), Int(a[2]), Int(a[3]), Int(a[4]));
                 break;
             case "click":
                 Click(string.Join(" ", a[1..]));
@@ -108,6 +108,33 @@ public static class Driver
         Pointer(at, true);
         EngineLoop.Run(seconds);
         Pointer(at, false);
+    }
+
+    /// Grabs the seed at the first cell beside a rotation cell and turns it round to the second: presses on the
+    /// rotation cell next to both, holds, moves out to the first cell, round the centre to the second, releases.
+    public static void Drag(int row, int col, int toRow, int toCol)
+    {
+        XManager grid = Object.FindObjectOfType<XManager>();
+        GridCell centre = grid.GridCells.Find(c => c.gridState == (int)XManager.GridStateNumbers.Rotation_0
+            && Math.Abs(c.row - row) + Math.Abs(c.column - col) == 1 && Math.Abs(c.row - toRow) + Math.Abs(c.column - toCol) == 1);
+        if (centre == null)
+        {
+            throw new ArgumentException("no rotation cell beside " + row + "," + col + " and " + toRow + "," + toCol);
+        }
+        Vector3 middle = CellOnScreen(centre.row, centre.column);
+        Vector3 from = CellOnScreen(row, col) - middle;
+        Vector3 to = CellOnScreen(toRow, toCol) - middle;
+        Pointer(middle, true);
+        EngineLoop.Run(0.2f);
+        double start = Math.Atan2(from.y, from.x);
+        double turn = Math.IEEERemainder(Math.Atan2(to.y, to.x) - start, 2 * Math.PI);
+        for (int s = 0; s <= 30; s++)
+        {
+            double angle = start + turn * s / 30;
+            Pointer(middle + new Vector3((float)Math.Cos(angle), (float)Math.Sin(angle), 0) * from.magnitude, true);
+        }
+        EngineLoop.Run(0.5f);
+        Pointer(middle + to, false);
     }
 
     /// Presses on the first cell, moves through the others a few frames a cell, then releases.

@@ -110,7 +110,7 @@ public static class Look
             for (int i = 0; i < goal._Goals.Length; i++)
             {
                 var text = (Text)Inspector.Get(goal._Goals[i], "goalText");
-                goals.Add((char)('a' + i) + ": " + (goal._Goals[i].gameObject.activeInHierarchy ? text.text : "-"));
+                goals.Add((char)('a' + i) + ": " + (goal._Goals[i].gameObject.activeInHierarchy ? text.text : "-") + (goal._Goals[i].iceComplete ? "" : " (in ice)"));
             }
             sb.AppendLine("goals: " + string.Join(", ", goals));
         }
@@ -123,6 +123,32 @@ public static class Look
         if (xm.showingXs.Count > 0)
         {
             sb.AppendLine("next colour: " + (char)('a' + xm.NextCol));
+        }
+        Hint(sb, xm);
+    }
+
+    /// The seeds of the latest hint: those whose animator entered "ShowHint" last.
+    static void Hint(StringBuilder sb, XManager xm)
+    {
+        var hinted = new List<GridCell>();
+        float latest = float.MaxValue;
+        foreach (GridCell cell in xm.GridCells)
+        {
+            if (cell._X_ == null || cell._X_._Animator == null)
+            {
+                continue;
+            }
+            AnimatorStateInfo info = cell._X_._Animator.GetCurrentAnimatorStateInfo(0);
+            if (info.IsName("ShowHint"))
+            {
+                latest = Math.Min(latest, info.normalizedTime);
+                hinted.Add(cell);
+            }
+        }
+        hinted.RemoveAll(c => c._X_._Animator.GetCurrentAnimatorStateInfo(0).normalizedTime > latest + 0.1f);
+        if (hinted.Count > 0)
+        {
+            sb.AppendLine("hint: " + string.Join(" ", hinted.ConvertAll(c => c.row + "," + c.column)));
         }
     }
 
@@ -156,6 +182,16 @@ public static class Look
                 sb.AppendLine("heroine (" + heroine.GetType().Name + "): " + anim.GetCurrentAnimatorStateInfo(0).Name + " / " + anim.GetCurrentAnimatorStateInfo(1).Name
                     + ", flowers on the horn " + onHorn);
                 break;
+            }
+        }
+        DreamParent dreams = Object.FindObjectOfType<DreamParent>();
+        if (dreams != null)
+        {
+            var show = (Transform)Inspector.Get(dreams, "dreamShowParent");
+            foreach (Transform t in show)
+            {
+                TheDream dream = t.GetComponent<TheDream>();
+                sb.AppendLine("dream playing: " + t.name + ", dream " + dream._Anim_.GetInteger("dream"));
             }
         }
         var sounds = new List<string>();
