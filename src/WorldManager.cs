@@ -287,7 +287,7 @@ public class WorldManager : MonoBehaviour, SavingScript {
         yield return new WaitForSeconds(timeToWait);
         if (SaveOnlineDataControl.signedIN) {
             SaveOnlineDataControl.DoLoad();
-            yield return new WaitUntil(() => SaveOnlineDataControl.isLoading == true);
+            yield return new WaitUntil(() => SaveOnlineDataControl.isLoading == false);
             CompareRanking(SaveOnlineDataControl.StarData);
             saveLevelOnline(worldProgress, levelProgress, collectedStars, true);
         }
