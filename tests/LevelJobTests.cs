@@ -55,7 +55,7 @@ public class LevelJobTests
     public void TutorialLeadsToAWinThatUnlocksTheNextLevelAndIsSaved()
     {
         using var play = TutorialLevel();
-        play.Do("tap 3 2", "wait 3", "swipe 0,0 0,1 0,2", "wait 4", "swipe 0,0 0,1", "wait 10");
+        play.Do("tap 3 2", "wait 3", "swipe 0,0 0,1 0,2", "wait 4", "swipe 0,0 0,1", "wait 20");
         Assert.Contains(play.Lines, l => l.StartsWith("Analytics: TutorialComplete"));
         string map = play.Screen();
         Assert.Contains("level 0: unlocked, completed", map);
@@ -134,26 +134,45 @@ public class LevelJobTests
     }
 
     [Fact]
-    public void RotationTurnsItsNeighboursAndSlidesMoveSeedsSideways()
+    public void RotationTurnsItsNeighboursByTapAndDragAndSlidesMoveSeedsSideways()
     {
         using var play = new Play();
-        UnityEngine.Purchasing.UnityPurchasing.SetPaidForTests(true);
-        play.Do("wait 6", "click 2", "wait 2", "click UnlockBtn", "wait 2");
-        play.CompleteLevels(0, 8);
-        play.CompleteLevels(1, 8);
-        play.CompleteLevels(2, 8);
-        play.Do("click 3", "wait 2", "click 0", "wait 12");
-        Assert.Equal("  1 | c  a  b @.  c|", Row(play.Screen(), 1).TrimEnd());
+        play.CompleteLevels(0, 5);
+        play.Do("click 0", "wait 2", "click 3", "wait 12");
+        string start = play.Screen();
+        Assert.Equal("  2 | .  .  .  c  .|", Row(start, 2).TrimEnd());
+        Assert.Equal("  1 | b  a  a @.  a|", Row(start, 1).TrimEnd());
         play.Do("tap 1 3", "wait 3");
-        string turned = play.Screen();
-        Assert.Equal("  2 | b  b  .  b  b|", Row(turned, 2).TrimEnd());
-        Assert.Equal("  1 | c  a  a @.  a|", Row(turned, 1).TrimEnd());
-        Assert.Equal("  0 | b  c  b  c  c|", Row(turned, 0).TrimEnd());
+        Assert.Equal("  2 | .  .  .  a  .|", Row(play.Screen(), 2).TrimEnd());
+        Assert.Equal("  1 | b  a  a @.  c|", Row(play.Screen(), 1).TrimEnd());
+        play.Do("drag 1 4 2 3", "wait 3");
+        Assert.Equal(Row(start, 2), Row(play.Screen(), 2));
+        Assert.Equal(Row(start, 1), Row(play.Screen(), 1));
+        Assert.Contains("moves left 13", play.Screen());
 
-        play.Do("click MenuBtn", "wait 1", "click WorldBtn", "wait 8", "click BackBtn", "wait 2", "click 2", "wait 2", "click 0", "wait 12");
-        Assert.Equal("  1 | c  c  c  b  . <.|", Row(play.Screen(), 1).TrimEnd());
+        play.Do("click MenuBtn", "wait 1", "click WorldBtn", "wait 8", "click 5", "wait 12");
+        Assert.Equal("  1 | c  a  b  c  . <.|", Row(play.Screen(), 1).TrimEnd());
         play.Do("tap 5 5", "wait 4");
-        Assert.Equal("  1 | c  c  c  b  b <.|", Row(play.Screen(), 1).TrimEnd());
-        Assert.Equal("  0 | b  c  a  c  b x.|", Row(play.Screen(), 0).TrimEnd());
+        Assert.Equal("  1 | c  a  b  c  c <.|", Row(play.Screen(), 1).TrimEnd());
+        Assert.Equal("  0 | b  c  b  c  c x.|", Row(play.Screen(), 0).TrimEnd());
+    }
+
+    [Fact]
+    public void WinningTheLastOpenLevelOfAWorldPlaysItsDreamAndUnlocksTheNextWorld()
+    {
+        using var play = new Play();
+        play.CompleteLevels(0, 8, 1);
+        Assert.Contains("world 1: locked, purchased", play.Screen());
+        play.Do("click 0", "wait 2", "click 0", "wait 12", "tap 3 2", "wait 3", "swipe 0,0 0,1 0,2", "wait 4", "swipe 0,0 0,1");
+        bool dreamt = false;
+        for (int i = 0; i < 40 && !dreamt; i++)
+        {
+            play.Do("wait 0.5");
+            dreamt = play.Screen().Contains("dream playing: Dream0, dream 0");
+        }
+        Assert.True(dreamt, "the dream after level 0");
+        play.Do("wait 12", "click BackBtn", "wait 2");
+        Assert.Contains("world 0: unlocked, purchased, completed 8/8", play.Screen());
+        Assert.Contains("world 1: unlocked, purchased", play.Screen());
     }
 }

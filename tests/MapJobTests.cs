@@ -28,7 +28,7 @@ public class MapJobTests
         Assert.Contains("map: world 0 levels", levels);
         Assert.Contains("level 0: unlocked", levels);
         Assert.Contains("level 1: locked", levels);
-        Assert.Contains("level 3: locked, stars 0 [-1,-1,-1], dream", levels);
+        Assert.Contains("level 7: locked, stars 0 [-1,-1,-1], dream", levels);
         play.Do("click BackBtn", "wait 2");
         Assert.Contains("map: worlds", play.Screen());
     }

@@ -69,14 +69,14 @@ public sealed class Play : IDisposable
         }
     }
 
-    /// Marks the first levels of a world won through the game's own save code, then starts again: a player
+    /// Marks levels from..count-1 of a world won through the game's own save code, then starts again: a player
     /// who has come that far.
-    public void CompleteLevels(int world, int count)
+    public void CompleteLevels(int world, int count, int from = 0)
     {
         Do("wait 6");
         var worlds = (World[])Inspector.Get(UnityEngine.Object.FindObjectOfType<WorldManager>(), "_Worlds");
         LevelStatManager levels = worlds[world]._LevelStatM_;
-        for (int l = 0; l < count; l++)
+        for (int l = from; l < count; l++)
         {
             levels.levels_[l].levelAcheived = true;
         }

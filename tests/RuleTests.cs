@@ -98,4 +98,64 @@ public class RuleTests
         Assert.Contains("message: LOADING FAILED", play.Screen());
         Assert.DoesNotContain("online: saved (tick)", play.Screen());
     }
+
+    [Fact]
+    public void GlassBreaksTierByTierAndItsColourGoalLeavesTheIce()
+    {
+        using var play = new Play();
+        play.CompleteLevels(0, 6);
+        play.Do("click 0", "wait 2", "click 6", "wait 12");
+        Assert.Contains("  0 | c  a 2a  a 1b  c|", play.Screen());
+        Assert.Contains("goals: a: 8 (in ice), b: 8 (in ice), c: 8,", play.Screen());
+        play.Do("swipe 0,1 0,2 0,3", "wait 4");
+        Assert.Contains("  0 | c  c 1a  c 1b  c|", play.Screen());
+        Assert.Contains("goals: a: 6 (in ice), b: 8 (in ice),", play.Screen());
+        // The last tier goes with its seed, the seeds above fall into the cell and b leaves the ice.
+        play.Do("swipe 0,4 1,4", "wait 4");
+        Assert.Contains("  2 | .  .  b  .  .  .|", play.Screen());
+        Assert.Contains("  0 | c  c 1a  c  b  c|", play.Screen());
+        Assert.Contains("goals: a: 6 (in ice), b: 6, c: 8,", play.Screen());
+    }
+
+    [Fact]
+    public void SeedsAboveABlockStayAndTheCellUnderItEmptiesWhenItsSeedGoes()
+    {
+        using var play = new Play();
+        play.CompleteLevels(0, 8);
+        play.CompleteLevels(1, 1);
+        play.Do("click 1", "wait 2", "click 1", "wait 14");
+        Assert.Contains("  2 | .  .  a #.  b #.|", play.Screen());
+        play.Do("swipe 0,1 0,2 0,3", "wait 4");
+        string after = play.Screen();
+        Assert.Contains("  4 | .  .  .  b  .  c|", after);
+        Assert.Contains("  3 | .  .  .  a  .  a|", after);
+        Assert.Contains("  2 | .  .  . #.  b #.|", after);
+        Assert.Contains("  1 | c  .  a x.  b  a|", after);
+        Assert.Contains("  0 | b  c  a  c  a  c|", after);
+    }
+
+    [Fact]
+    public void AFullGridWithNoShapeShufflesByItselfForAMove()
+    {
+        using var play = new Play();
+        play.CompleteLevels(0, 2);
+        play.Do("click 0", "wait 2", "click 2", "wait 12");
+        for (int c = 0; c < 5; c++)
+        {
+            for (int r = 2; r < 6; r++)
+            {
+                play.Do("tap " + r + " " + c, "wait 1.2");
+            }
+        }
+        string full = play.Screen();
+        Assert.Contains("  5 | a  a  c  a  a|", full);
+        Assert.Contains("moves left 13", full);
+        Assert.DoesNotContain("hint:", full);
+        play.Do("wait 5");
+        string shuffled = play.Screen();
+        Assert.Contains("moves left 12", shuffled);
+        Assert.Contains("/ shuffle,", shuffled);
+        Assert.NotEqual(full.Split('\n')[3], shuffled.Split('\n')[3]);
+        Assert.Contains("hint:", shuffled);
+    }
 }
