@@ -82,6 +82,10 @@ public static class Look
             case XManager.GridStateNumbers.Slide_Right: state = '>'; break;
             default: state = ' '; break;
         }
+        if (cell._X_ != null && (cell._X_.hasBubble || cell._X_.isGoingToHaveBubble))
+        {
+            state = 'o';
+        }
         char seed = cell._X_ != null ? (char)('a' + cell._X_.colourX) : '.';
         return state + seed.ToString();
     }

@@ -66,7 +66,7 @@ public class LevelJobTests
     }
 
     [Fact]
-    public void KeysSkipTheShapeAndShuffle()
+    public void KeysSkipTheShapeAndShuffleAndTheTutorialOutlastsItsMoves()
     {
         using var play = TutorialLevel();
         play.Do("key i", "wait 1");
@@ -74,6 +74,10 @@ public class LevelJobTests
         play.Do("key space", "wait 4");
         Assert.Contains(play.Lines, l => l == "Debug.Log: Space pressed");
         Assert.Contains("moves left 4", play.Screen());
+        // The tutorial is never lost: out of moves, it stays.
+        play.Do("key space", "wait 4", "key space", "wait 4", "key space", "wait 4", "key space", "wait 10");
+        Assert.Contains("level: world 0 level 0, moves left 0", play.Screen());
+        Assert.DoesNotContain(play.Lines, l => l.StartsWith("Analytics: LevelFail"));
     }
 
     [Fact]
@@ -92,12 +96,16 @@ public class LevelJobTests
     }
 
     [Fact]
-    public void OutOfMovesTheLevelIsLostAndTheLevelViewReturns()
+    public void AnIdlePlayerGetsAHintAndOutOfMovesTheLevelIsLost()
     {
         using var play = new Play();
         play.CompleteLevels(0, 2);
         play.Do("click 0", "wait 2", "click 2", "wait 12");
         Assert.Contains("level: world 0 level 2, moves left 13", play.Screen());
+        play.Do("key i", "wait 1");
+        Assert.DoesNotContain("hint:", play.Screen());
+        play.Do("wait 16");
+        Assert.Contains("hint: ", play.Screen());
         for (int i = 0; i < 13; i++)
         {
             play.Do("key space", "wait 3");
