@@ -8,12 +8,4 @@ public class SpiritCollider : MonoBehaviour
 {
     [SerializeField] internal Collider2D _collider2d;
     [SerializeField] internal GoalCounter _Goal;
-
-    private void Awake()
-    {
-        if (_collider2d == null)
-        {
-            _collider2d = GetComponent<Collider2D>();
-        }
-    }
 }
