@@ -65,6 +65,10 @@ public static class LevelData
             // fills the gap for the next target, the 3Line.
             steps.Add(Tap(1));
             steps.Add(Swipe(false, 0, 1, 2));
+            // The heroine then fills the grid (XManager.RuyaPreparingGrid) and the player finds a shape alone.
+            TutorialHighlight.TutorialStep free = Free();
+            free.fillGridFirst = true;
+            steps.Add(free);
         }
         return steps;
     }
