@@ -66,6 +66,21 @@ public class LevelJobTests
     }
 
     [Fact]
+    public void TheSecondTutorialEndsWithTheHeroineThrowingSeedsUntilAShapeStands()
+    {
+        using var play = new Play();
+        play.CompleteLevels(0, 1);
+        play.Do("click 0", "wait 2", "click 1", "wait 12", "tap 4 1", "wait 3", "swipe 0,0 0,1 1,1", "wait 4", "tap 4 1", "wait 3");
+        Assert.Contains("next colour: c", play.Screen());
+        play.Do("swipe 0,0 0,1 0,2", "wait 6");
+        Assert.Contains("  1 | .  .  c  .  c|", play.Screen());
+        Assert.Contains("  0 | .  .  c  b  c|", play.Screen());
+        Assert.Contains("next colour: a", play.Screen());
+        play.Do("swipe 0,4 1,4", "wait 4");
+        Assert.Contains("moves left 11", play.Screen());
+    }
+
+    [Fact]
     public void KeysSkipTheShapeAndShuffleAndTheTutorialOutlastsItsMoves()
     {
         using var play = TutorialLevel();
