@@ -25,6 +25,12 @@ public class FBControl : MonoBehaviour
     private void Awake()
     {
         _SaveOnline = GetComponent<SaveOnlineDataControl>();
+        // A later load of the scene: a kept login signs in again for this scene's SaveOnlineDataControl,
+        // so its load is in before WorldManager saves the merged stars.
+        if (FB.IsInitialized)
+        {
+            OnInitComplete();
+        }
     }
 
     /// <summary>

@@ -24,7 +24,10 @@ public class OnlineJobTests
 
         // Stars this player won on another device.
         FirebaseDatabase.DefaultInstance.GetReference("users/" + user + "/flowers/world0/level0/rank").SetRawJsonValueAsync("[2,-1,1]").Wait();
+        play.Lines.Clear();
         play.Do("click BackBtn", "wait 2", "click MenuBtn", "click MoreBtn", "click ResetBtn", "wait 6");
+        // The kept log-in signs in again for the new scene.
+        Assert.DoesNotContain(play.Lines, l => l.Contains("LOADING FAILED") || l.Contains("Exception"));
         play.Do("click 0", "wait 2");
         Assert.Contains("level 0: unlocked, stars 0", play.Screen());
 
