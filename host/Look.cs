@@ -1,11 +1,13 @@
 // The start's text screen: what the player would see, read from the scripts' own state and UI texts.
-// On the map: the world or level buttons; in a level: the grid (top row first), moves, goals, target shape, next colour.
+// On the map: the world or level buttons; in a level: the grid (top row first), moves, goals, target shape, next colour,
+// the tutorial's hand and line.
 using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Vectrosity;
 using Object = UnityEngine.Object;
 
 public static class Look
@@ -20,7 +22,8 @@ public static class Look
         }
         WorldManager wm = Object.FindObjectOfType<WorldManager>();
         XManager xm = Object.FindObjectOfType<XManager>();
-        if (xm != null && xm.GridCells.Count > 0)
+        bool inLevel = xm != null && xm.GridCells.Count > 0;
+        if (inLevel)
         {
             Level(sb, xm);
         }
@@ -28,7 +31,7 @@ public static class Look
         {
             Map(sb, wm);
         }
-        Messages(sb);
+        Messages(sb, inLevel);
         return sb.ToString();
     }
 
@@ -129,6 +132,50 @@ public static class Look
             sb.AppendLine("next colour: " + (char)('a' + xm.NextCol));
         }
         Hint(sb, xm);
+        Tutorial(sb, xm, grid);
+    }
+
+    /// The tutorial's guide while it shows: the cell under its hand and the cells its line has reached.
+    static void Tutorial(StringBuilder sb, XManager xm, GridLevel grid)
+    {
+        XLineTut tut = Object.FindObjectOfType<XLineTut>();
+        if (tut == null)
+        {
+            return;
+        }
+        float near = 0.4f * Vector2.Distance(grid.FindCell(0, 0).background.position, grid.FindCell(0, 1).background.position);
+        if (tut._UITut.hand.gameObject.activeInHierarchy)
+        {
+            GridCell cell = CellAt(xm, tut._UITut.hand.position, near);
+            sb.AppendLine("tutorial hand: " + (cell == null ? "between cells" : cell.row + "," + cell.column));
+        }
+        var line = (VectorLine)Inspector.Get(tut, "line");
+        if (line != null && line.active)
+        {
+            var cells = new List<string>();
+            foreach (Vector2 point in line.points2)
+            {
+                GridCell cell = CellAt(xm, tut.cam.ScreenToWorldPoint(point), near);
+                if (cell != null && (cells.Count == 0 || cells[cells.Count - 1] != cell.row + "," + cell.column))
+                {
+                    cells.Add(cell.row + "," + cell.column);
+                }
+            }
+            sb.AppendLine("tutorial line: " + string.Join(" ", cells));
+        }
+    }
+
+    /// The cell whose background is within `near` of the point on the screen's plane, or null.
+    static GridCell CellAt(XManager xm, Vector3 point, float near)
+    {
+        foreach (GridCell cell in xm.GridCells)
+        {
+            if (Vector2.Distance(cell.background.position, point) < near)
+            {
+                return cell;
+            }
+        }
+        return null;
     }
 
     /// The seeds of the latest hint: those whose animator entered "ShowHint" last.
@@ -156,7 +203,7 @@ public static class Look
         }
     }
 
-    static void Messages(StringBuilder sb)
+    static void Messages(StringBuilder sb, bool inLevel)
     {
         var open = new List<string>();
         foreach (GameObject go in EngineLoop.LiveObjects())
@@ -173,20 +220,18 @@ public static class Look
         {
             sb.AppendLine("menu: open (game paused)");
         }
-        foreach (RUYA heroine in new RUYA[] { Object.FindObjectOfType<RuyaInGame>(), Object.FindObjectOfType<RuyaInWorld>() })
+        // The heroine that is showing: the level's, or the map's.
+        RUYA heroine = inLevel ? (RUYA)Object.FindObjectOfType<RuyaInGame>() : Object.FindObjectOfType<RuyaInWorld>();
+        var anim = heroine == null ? null : (Animator)Inspector.Get(heroine, "_Anim");
+        if (anim != null && anim.gameObject.activeInHierarchy)
         {
-            var anim = heroine == null ? null : (Animator)Inspector.Get(heroine, "_Anim");
-            if (anim != null && anim.gameObject.activeInHierarchy)
+            int onHorn = 0;
+            foreach (Flower f in heroine.GetComponentsInChildren<Flower>())
             {
-                int onHorn = 0;
-                foreach (Flower f in heroine.GetComponentsInChildren<Flower>())
-                {
-                    onHorn += f.isOnHorn ? 1 : 0;
-                }
-                sb.AppendLine("heroine (" + heroine.GetType().Name + "): " + anim.GetCurrentAnimatorStateInfo(0).Name + " / " + anim.GetCurrentAnimatorStateInfo(1).Name
-                    + ", flowers on the horn " + onHorn);
-                break;
+                onHorn += f.isOnHorn && ((Image)Inspector.Get(f, "FlowerTypeSpriteImage")).gameObject.activeSelf ? 1 : 0;
             }
+            sb.AppendLine("heroine (" + heroine.GetType().Name + "): " + anim.GetCurrentAnimatorStateInfo(0).Name + " / " + anim.GetCurrentAnimatorStateInfo(1).Name
+                + ", flowers on the horn " + onHorn);
         }
         DreamParent dreams = Object.FindObjectOfType<DreamParent>();
         if (dreams != null)

@@ -24,10 +24,6 @@ public class Flower : MonoBehaviour
 
     internal virtual void MStart()
     {
-        if (flowerTransform == null)
-        {
-            flowerTransform = transform;
-        }
         defaultPosition = flowerTransform.localPosition;
         isOnHorn = false;
         FlowerTypeSpriteImage.gameObject.SetActive(false);

@@ -75,10 +75,6 @@ public class World : MonoBehaviour, SavingScript
         this.playingGameEnter = playingGameEnter;
         this.levelFinished = levelFinished;
 
-        if (_LevelStatM == null)
-        {
-            _LevelStatM = GetComponent<LevelStatManager>();
-        }
         _Button = GetComponent<Button>();
         _BTNPrefab = GetComponent<WorldSelectionBTNPrefab>();
         _BTNPrefab.MStart(_Button, numerals[worldNum], image, worldNum, dreamSelected);
