@@ -164,7 +164,9 @@ public static class Driver
         {
             WorldManager wm = Object.FindObjectOfType<WorldManager>();
             World[] worlds = wm == null ? null : (World[])Inspector.Get(wm, "_Worlds");
-            button = worlds == null || index >= worlds.Length ? null : worlds[index].GetComponent<Button>();
+            // In a level the map's buttons are not on screen.
+            XManager xm = Object.FindObjectOfType<XManager>();
+            button = worlds == null || (xm != null && xm.GridCells.Count > 0) || index >= worlds.Length ? null : worlds[index].GetComponent<Button>();
         }
         else
         {
