@@ -25,8 +25,8 @@ public class FBControl : MonoBehaviour
     private void Awake()
     {
         _SaveOnline = GetComponent<SaveOnlineDataControl>();
-        // A later load of the scene: a kept login signs in again for this scene's SaveOnlineDataControl,
-        // so its load is in before WorldManager saves the merged stars.
+        // A later load of the scene: a kept login signs in again for this scene's SaveOnlineDataControl (before
+        // this component on the object, so awake already), a frame ahead of WorldManager saving the merged stars.
         if (FB.IsInitialized)
         {
             OnInitComplete();
@@ -34,7 +34,7 @@ public class FBControl : MonoBehaviour
     }
 
     /// <summary>
-    /// In Start, so SaveOnlineDataControl has woken before a kept login signs in.
+    /// The first load of the scene initializes FB; its answer signs a kept login in.
     /// </summary>
     void Start()
     {
