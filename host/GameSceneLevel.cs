@@ -678,8 +678,7 @@ public static class GameSceneLevel
         lines._Line = new LineRenderer[4];
         for (int i = 0; i < 4; i++)
         {
-            GameObject l = Scenes.Obj("RotationLine_" + i, lines.transform, typeof(LineRenderer), typeof(SpriteRenderer));
-            l.GetComponent<SpriteRenderer>().sortingLayerName = "Line";
+            GameObject l = Scenes.Obj("RotationLine_" + i, lines.transform, typeof(LineRenderer));
             l.SetActive(false);
             lines._Line[i] = l.GetComponent<LineRenderer>();
         }
@@ -696,8 +695,7 @@ public static class GameSceneLevel
         Scenes.Set(go.GetComponent<VectorObject2D>(), "line", new VectorLine("Line", new List<Vector2>(new Vector2[12]), 30f));
         line.OBJ = go.GetComponent<VectorObject2D>();
         Scenes.Set(line, "_Cam", cam);
-        GameObject lr = Scenes.Obj("LineRenderer", go.transform, typeof(LineRenderer), typeof(SpriteRenderer));
-        lr.GetComponent<SpriteRenderer>().sortingLayerName = "Line";
+        GameObject lr = Scenes.Obj("LineRenderer", go.transform, typeof(LineRenderer));
         lr.SetActive(false);
         line._Line = lr.GetComponent<LineRenderer>();
         line.lineAnims = new Animator[6];

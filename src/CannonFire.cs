@@ -138,7 +138,7 @@ public class CannonFire : MonoBehaviour
                 _RuyaAnim.SetInteger("ThrowStrength", -1);
             }
         }
-        int rand = Random.Range(0, 1);
+        int rand = Random.Range(0, 2);
         _RuyaAnim.SetInteger("faceThrow", rand);
         _RuyaAnim.SetTrigger("headMove");
         _RuyaAnim.SetTrigger("Throw");

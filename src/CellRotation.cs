@@ -307,8 +307,9 @@ public class CellRotation : MonoBehaviour
         }
         SetQuat = Quaternion.Euler(vec);
         rotateMode = SETDEGREE;
-        // eulerAngles is compared within 0.54 as a 3D distance.
-        yield return new WaitUntil(() => Vector3.Distance(cellRotate_.transform.eulerAngles, vec) <= 0.54f);
+        // The angle to the target is compared within 0.54 degrees, so a target of 0 is also met
+        // from just below 360.
+        yield return new WaitUntil(() => Quaternion.Angle(cellRotate_.transform.rotation, SetQuat) <= 0.54f);
         for (int i = 0; i < XsToMove.Count; i++)
         {
             if (XsToMove[i].isAvailable)

@@ -22,7 +22,7 @@ public class GameControl : MonoBehaviour
                 bool result;
                 if (_GMode.SelectedLevel.levelId == 0 || _GMode.SelectedLevel.levelId == 1 || _GMode.SelectedLevel.levelId == 4)
                 {
-                    result = false;
+                    result = true;
                 }
                 else
                 {

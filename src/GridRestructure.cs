@@ -243,6 +243,9 @@ public class GridRestructure : MonoBehaviour {
                             colums.Add(cell.column);
                             colums.Add(cellToSlideTo.column);
                             slide = _Xman._slides[i];
+                            // Another seed may have taken the cell during the pause; the one added
+                            // above leaves the list before xScipt names the new one.
+                            slidingXs.Remove(xScipt);
                             xScipt = cell._X_;
                             cell.TempReset();
                             xScipt.NewCell(cellToSlideTo);
@@ -292,7 +295,10 @@ public class GridRestructure : MonoBehaviour {
 
             StartCoroutine("CheckSegmentShuffle");
             
-            checkingSlides = false;
+            // A newer check that is sliding a seed clears it itself.
+            if (slidingXs.Count == 0) {
+                checkingSlides = false;
+            }
         }
 
         checkingSlidesInProgress = false;
@@ -628,7 +634,9 @@ public class GridRestructure : MonoBehaviour {
     }
 
     internal void EndLevel() {
-        // This also stops any running slide checks and the pending shuffle check.
+        // This also stops any running slide checks and the pending shuffle check, so no seed is
+        // left sliding.
         StopAllCoroutines();
+        slidingXs.Clear();
     }
 }

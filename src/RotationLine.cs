@@ -14,8 +14,10 @@ public class RotationLine : MonoBehaviour {
 			_Line [i].positionCount = 2;
 			_Line [i].sortingLayerName = "Line";
 			SpriteRenderer sprB = _Line [i].GetComponent<SpriteRenderer> ();
-			_Line[i].sortingLayerID = sprB.sortingLayerID;
-			_Line[i].sortingOrder = sprB.sortingOrder;
+			if (sprB != null) {
+				_Line[i].sortingLayerID = sprB.sortingLayerID;
+				_Line[i].sortingOrder = sprB.sortingOrder;
+			}
 
 		}
 	}

@@ -149,11 +149,11 @@ public class Ruya_Points : MonoBehaviour {
     }
 
     /// <summary>
-    /// For example, 5 active flowers give 5 × 0.3 = 1.5 s, while Level_Failed spaces drops 0.9 s
+    /// For example, 5 active flowers give 5 × 0.3 × 3 = 4.5 s, as Level_Failed spaces drops 0.9 s
     /// apart.
     /// </summary>
     internal void LevelFailed(ref float timeToWait) {
-        timeToWait = _ActiveActiveFlowers.Count * fallDelay;
+        timeToWait = _ActiveActiveFlowers.Count * fallDelay * 3;
         StartCoroutine(Level_Failed());
     }
 

@@ -15,7 +15,7 @@ public class SeedThrowManager : MonoBehaviour
     void FindLaunchers()
     {
         int i = 0;
-        // Sized to all children, while only SeedThrow-tagged ones fill it from index 0.
+        // Sized to all children, then cut to the SeedThrow-tagged ones that fill it from index 0.
         Launchers = new Launcher[launcherParent.childCount];
         foreach (Transform _F in launcherParent)
         {
@@ -26,6 +26,7 @@ public class SeedThrowManager : MonoBehaviour
                 i++;
             }
         }
+        System.Array.Resize(ref Launchers, i);
     }
 
     /// <summary>

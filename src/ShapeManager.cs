@@ -576,7 +576,7 @@ public class ShapeManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Sets shapesNotAllowed entries 0–5 back to true.
+    /// Sets shapesNotAllowed entries 0–6 back to true.
     /// </summary>
     public void RoundReset()
     {
@@ -586,5 +586,6 @@ public class ShapeManager : MonoBehaviour {
         shapesNotAllowed[3] = true;
         shapesNotAllowed[4] = true;
         shapesNotAllowed[5] = true;
+        shapesNotAllowed[6] = true;
     }
 }

@@ -368,7 +368,7 @@ public class ShapeSwipe : MonoBehaviour {
                 bool canSwipeOnTutorial = true;
                 // In a tutorial step needing both inputs, every cell after the first must be part
                 // of the highlighted swipe.
-                if (_Game.IsPlayTutorial && currentCombination.Count >= 1)
+                if (_Game.IsPlayTutorial && combinationCell.Count >= 1)
                 {
                     if (_Game._TutHL.GetCurrentTutInput == TutorialHighlight.PlayerInput.Both)
                     {

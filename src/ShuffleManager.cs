@@ -134,8 +134,7 @@ public class ShuffleManager : MonoBehaviour {
             }
 		}
 
-        // ResetSetSegments reads the first cell without a check, so it only runs on a non-empty
-        // list.
+        // ResetSetSegments leaves no segments for an empty list.
         if (allSegmentCellsStatic.Count > 0)
         {
             ResetSetSegments();
@@ -172,6 +171,10 @@ public class ShuffleManager : MonoBehaviour {
     {
         gridSegments.Clear();
         List<GridCell> allCells = allSegmentCellsStatic.ToList();
+        if (allCells.Count == 0)
+        {
+            return;
+        }
         GridCell newCurrentCell = allCells[0];
         AddSegmentCell(newCurrentCell, 0);
 
@@ -679,9 +682,9 @@ public class ShuffleManager : MonoBehaviour {
                                 {
                                     int last = availableGridSpaces.Count;
                                     // Ice-free placements go to a random slot before the ice ones.
-                                    // Example: 3 ice-free and 2 ice placements give Range(0, 3),
-                                    // so slots 0 to 2, because the upper bound is excluded.
-                                    int random = UnityEngine.Random.Range(0, last - checkTotalAvailable);
+                                    // Example: 3 ice-free and 2 ice placements give Range(0, 4),
+                                    // so slots 0 to 3, because the upper bound is excluded.
+                                    int random = UnityEngine.Random.Range(0, last - checkTotalAvailable + 1);
                                     availableGridSpaces.Insert(random, gridToAdd);
                                 }
                                 else

@@ -8,16 +8,18 @@ public class XLine : XLineBase {
     public Animator[] lineAnims;
     public ParticleSystem fingerPs;
     /// <summary>
-    /// Takes sorting layer and order from the SpriteRenderer on the same object, so that component
-    /// must exist.
+    /// Takes sorting layer and order from a SpriteRenderer on the same object when it has one; a
+    /// LineRenderer's object holds none, so the layer stays "Line".
     /// </summary>
     protected override void MStart() {
         base.MStart();
         _Line.positionCount = 2;
         _Line.sortingLayerName = "Line";
         SpriteRenderer spExt = _Line.GetComponent<SpriteRenderer>();
-        _Line.sortingLayerID = spExt.sortingLayerID;
-        _Line.sortingOrder = spExt.sortingOrder;
+        if (spExt != null) {
+            _Line.sortingLayerID = spExt.sortingLayerID;
+            _Line.sortingOrder = spExt.sortingOrder;
+        }
     }
 
     /// <summary>

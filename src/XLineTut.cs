@@ -37,7 +37,8 @@ public class XLineTut : XLineBase {
         Vector3 posS = Camera.main.WorldToScreenPoint(pos);
         posS.z = 0;
         numberOfI++;
-        for (int i = numberOfI; i < line.points2.Count; i++) {
+        // From the previous segment's end, so a cancelled tween leaves no corner part-way.
+        for (int i = numberOfI - 1; i < line.points2.Count; i++) {
             line.points2[i] = previousPos;
         }
         // Stops an unfinished tween so two tweens don't write the same points.

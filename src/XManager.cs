@@ -812,16 +812,16 @@ public class XManager : MonoBehaviour
                     {
                         allCells.Add(cell);
                         
-                        // Collection stops once the count exceeds seedsToSpawn. Occupied cells
+                        // Collection stops once the count reaches seedsToSpawn. Occupied cells
                         // count too, because entries only choose which columns to fire into.
-                        if (allCells.Count > seedsToSpawn)
+                        if (allCells.Count >= seedsToSpawn)
                         {
                             break;
                         }
                     }
                 }
 
-                if (allCells.Count > seedsToSpawn)
+                if (allCells.Count >= seedsToSpawn)
                 {
                     break;
                 }
@@ -1736,8 +1736,8 @@ public class XManager : MonoBehaviour
                 }
             }
 
-            // The queued preview critters are active too, so they are taken off the count.
-            return numberActive - showingXs.Count;
+            // The queued preview critters have no cell, so they are not in the count.
+            return numberActive;
         }
     }
 

@@ -140,15 +140,15 @@ public class RuleTests
         using var play = new Play();
         play.CompleteLevels(0, 2);
         play.Do("click 0", "wait 2", "click 2", "wait 12");
-        for (int c = 0; c < 5; c++)
+        // The columns, in throw order, that fill the grid with the seeds' colours and leave no 3Line.
+        int[] height = { 2, 2, 2, 2, 2 };
+        foreach (char column in "00001111222332334444")
         {
-            for (int r = 2; r < 6; r++)
-            {
-                play.Do("tap " + r + " " + c, "wait 1.2");
-            }
+            int c = column - '0';
+            play.Do("tap " + height[c]++ + " " + c, "wait 1.2");
         }
         string full = play.Screen();
-        Assert.Contains("  5 | a  a  c  a  a|", full);
+        Assert.Contains("  5 | a  a  c  b  c|", full);
         Assert.Contains("moves left 13", full);
         Assert.DoesNotContain("hint:", full);
         play.Do("wait 5");

@@ -104,6 +104,13 @@ namespace UnityEngine
             return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
         }
 
+        /// The angle in degrees of the turn from a to b.
+        public static float Angle(Quaternion a, Quaternion b)
+        {
+            float dot = MathF.Min(MathF.Abs(Dot(Normalized(a), Normalized(b))), 1f);
+            return MathF.Acos(dot) * 2f * Mathf.Rad2Deg;
+        }
+
         public static float Dot(Quaternion a, Quaternion b)
         {
             return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
