@@ -108,8 +108,8 @@ public class GameLoad : MonoBehaviour {
             }
             LoadingINProgress = true;
 
-            // Only main, end and mainFromEnd are handled. An intro request still sets
-            // LoadingINProgress with no coroutine to clear it.
+            // Only main, end and mainFromEnd are handled. An intro request is dropped and clears
+            // LoadingINProgress again.
             if (scene == LoadSceneType.main)
             {
                 StartCoroutine(LoadSceneIEnum(sceneName));
@@ -121,6 +121,10 @@ public class GameLoad : MonoBehaviour {
             else if (scene == LoadSceneType.mainFromEnd)
             {
                 StartCoroutine(LoadSceneEndIEnum(sceneName));
+            }
+            else
+            {
+                LoadingINProgress = false;
             }
 
         }

@@ -304,9 +304,10 @@ public class SaveOnlineDataControl : MonoBehaviour
 
 					  
 
-					  // int.Parse throws on non-integer text.
-					  string loadedWorld = snapshot.Child("world").Value.ToString();
-					  string loadedLevel = snapshot.Child("level").Value.ToString();
+					  // int.Parse throws on non-integer text. A world or level still missing after the
+					  // default save keeps the last known one.
+					  string loadedWorld = (snapshot.Child("world").Value ?? userLevel.world).ToString();
+					  string loadedLevel = (snapshot.Child("level").Value ?? userLevel.level).ToString();
 					  userLevel.level = int.Parse(loadedLevel);
 					  userLevel.world = int.Parse(loadedWorld);
 

@@ -287,7 +287,7 @@ public class WorldManager : MonoBehaviour, SavingScript {
         yield return new WaitForSeconds(timeToWait);
         if (SaveOnlineDataControl.signedIN) {
             SaveOnlineDataControl.DoLoad();
-            yield return new WaitUntil(() => SaveOnlineDataControl.isLoading == false);
+            yield return new WaitUntil(() => SaveOnlineDataControl.HasLoadedUserData);
             CompareRanking(SaveOnlineDataControl.StarData);
             saveLevelOnline(worldProgress, levelProgress, collectedStars, true);
         }
@@ -808,7 +808,7 @@ public class WorldManager : MonoBehaviour, SavingScript {
             SaveSelectedWorld();
         }
         if (ES2.Exists(GameControl.currentDir + "Worlds/" + "completedGame.es")) {
-            completedGame = ES2.Load<bool>(GameControl.currentDir + "Worlds/" + "completedGame.es?encrypt=true&encryptiontype=obfuscate&password=" + GameControl.password + completedGame.GetHashCode().ToString());
+            completedGame = ES2.Load<bool>(GameControl.currentDir + "Worlds/" + "completedGame.es?encrypt=true&encryptiontype=obfuscate&password=" + GameControl.password);
         }
         else {
             completedGame = false;
@@ -837,7 +837,7 @@ public class WorldManager : MonoBehaviour, SavingScript {
     void SavingScript.SaveMethod() {
         ES2.Save(purchasedGame, GameControl.currentDir + "Worlds/" + "WorldManager.es?tag=" + "purchasedGame" + "&encrypt=true&encryptiontype=obfuscate&password=" + GameControl.password);
 
-        ES2.Save(completedGame, GameControl.currentDir + "Worlds/" + "completedGame.es?encrypt=true&encryptiontype=obfuscate&password=" + GameControl.password + completedGame.GetHashCode().ToString());
+        ES2.Save(completedGame, GameControl.currentDir + "Worlds/" + "completedGame.es?encrypt=true&encryptiontype=obfuscate&password=" + GameControl.password);
         
         SaveSelectedWorld();
     }

@@ -52,4 +52,22 @@ public class OnlineJobTests
         Assert.Contains("level 0: unlocked, completed, stars 3 [2,2,1]", play.Screen());
         Assert.Equal("[2,2,1]", Server(rank));
     }
+
+    [Fact]
+    public void ARecordWithoutItsWorldStillMergesOnLogInAndAResetSavesOnlyOnceLoaded()
+    {
+        using var play = new Play();
+        play.Do("wait 6", "click LoginBtn", "wait 3");
+        string user = "users/" + Firebase.Auth.FirebaseAuth.DefaultInstance.CurrentUser.UserId;
+        FirebaseDatabase.DefaultInstance.GetReference(user + "/world").SetValueAsync(null).Wait();
+        FirebaseDatabase.DefaultInstance.GetReference(user + "/flowers/world0/level0/rank").SetRawJsonValueAsync("[2,-1,1]").Wait();
+
+        play.Do("click LoginBtn", "wait 3", "click 0", "wait 2");
+        Assert.Contains("level 0: unlocked, completed, stars 2 [2,-1,1]", play.Screen());
+
+        FirebaseDatabase.DefaultInstance.GetReference(user + "/world").SetValueAsync(null).Wait();
+        play.Lines.Clear();
+        play.Do("click BackBtn", "wait 2", "click MenuBtn", "click MoreBtn", "click ResetBtn", "wait 6");
+        Assert.DoesNotContain(play.Lines, l => l.Contains("Exception"));
+    }
 }
