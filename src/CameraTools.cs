@@ -28,8 +28,8 @@ public class CameraTools : MonoBehaviour
 
     internal static Vector3 OrthToPersp(Vector3 position)
     {
-        Vector3 pos3 = _OrthCam_.ScreenToWorldPoint(position);
-        Vector3 pos2D = _PerspCam_.WorldToScreenPoint(pos3);
+        Vector3 pos3 = _OrthCam_.WorldToScreenPoint(position);
+        Vector3 pos2D = _PerspCam_.ScreenToWorldPoint(pos3);
 
         return pos2D;
     }

@@ -8,6 +8,8 @@ public class PerlinShake : MonoBehaviour {
 	public float duration = 0.5f;
 	public float speed = 1.0f;
 	public float magnitude = 0.1f;
+	bool shaking;
+	Vector3 originalCamPos;
 
 	public void PlayShake (float _duration, float _speed, float _magnitude) {
 		duration = _duration;
@@ -32,7 +34,11 @@ public class PerlinShake : MonoBehaviour {
 	IEnumerator Shake() {
 		float elapsed = 0.0f;
 
-		Vector3 originalCamPos = _Cam.transform.localPosition;
+		// A shake stopped by a new one never restored the position, so its start is kept.
+		if (!shaking) {
+			originalCamPos = _Cam.transform.localPosition;
+		}
+		shaking = true;
 
 		float randomStart = Random.Range (-1000.0f, 1000.0f);
 
@@ -51,12 +57,13 @@ public class PerlinShake : MonoBehaviour {
 			x *= magnitude * damper;
 			y *= magnitude * damper;
 
-			_Cam.transform.localPosition = new Vector3(x, y, originalCamPos.z);
+			_Cam.transform.localPosition = originalCamPos + new Vector3(x, y, 0f);
 
 			yield return null;
 		}
 
 		_Cam.transform.localPosition = originalCamPos;
+		shaking = false;
 	}
 
 

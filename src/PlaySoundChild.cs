@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-public class PlaySoundChild : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
+public class PlaySoundChild : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler{
 	
 
 	public enum _Trigger{None, MouseDown, MouseUp, MouseOver, OnEnable, Created};

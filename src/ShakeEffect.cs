@@ -12,6 +12,8 @@ public class ShakeEffect : MonoBehaviour
     public float duration = 0.5f;
     public float speed = 1;
     public float magnitude = 0.1f;
+    private bool shaking;
+    private Vector3 originalCamPos;
 
     public void PlayShake(float _duration, float _speed, float _magnitude)
     {
@@ -38,7 +40,12 @@ public class ShakeEffect : MonoBehaviour
     {
         float elapsed = 0.0f;
 
-        Vector3 originalCamPos = _Cam.transform.localPosition;
+        // A shake stopped by a new one never restored the position, so its start is kept.
+        if (!shaking)
+        {
+            originalCamPos = _Cam.transform.localPosition;
+        }
+        shaking = true;
 
         // A random offset makes each shake read a different stretch of noise.
         float randomStart = UnityEngine.Random.Range(-1000.0f, 1000.0f);
@@ -61,12 +68,12 @@ public class ShakeEffect : MonoBehaviour
 
 
 
-            // x and y replace the local position rather than offset it. Only z is kept from the
-            // start position.
-            _Cam.transform.localPosition  = new Vector3(x, y, originalCamPos.z);
+            // x and y offset the start position; z is kept.
+            _Cam.transform.localPosition  = originalCamPos + new Vector3(x, y, 0f);
             yield return null;
         }
         _Cam.transform.localPosition  =originalCamPos;
+        shaking = false;
 
     }
 }

@@ -85,6 +85,8 @@ public class XParticles : MonoBehaviour
                 {
 
                     StopParticle();
+                    // The cleared system is not written back, so the particle is gone.
+                    return;
                 }
             }
 

@@ -49,6 +49,10 @@ public class LevelJobTests
         Assert.Equal("  0 | b  b  .  b|", Row(screen, 0).TrimEnd());
         Assert.Equal("  1 | .  .  .  a|", Row(screen, 1).TrimEnd());
         Assert.Contains("target shape: Dash", screen);
+        // Each removed seed's spirit flew to its statue and is gone there.
+        var spirits = UnityEngine.Object.FindObjectOfType<XManager>().Xholder.GetComponentsInChildren<XParticles>(true).Where(p => p.reached).ToList();
+        Assert.Equal(3, spirits.Count);
+        Assert.All(spirits, p => Assert.Equal(0, p.system.particleCount));
     }
 
     [Fact]
