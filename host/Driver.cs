@@ -165,8 +165,7 @@ public static class Driver
             WorldManager wm = Object.FindObjectOfType<WorldManager>();
             World[] worlds = wm == null ? null : (World[])Inspector.Get(wm, "_Worlds");
             // In a level the map's buttons are not on screen.
-            XManager xm = Object.FindObjectOfType<XManager>();
-            button = worlds == null || (xm != null && xm.GridCells.Count > 0) || index >= worlds.Length ? null : worlds[index].GetComponent<Button>();
+            button = worlds == null || Look.InLevel() || index >= worlds.Length ? null : worlds[index].GetComponent<Button>();
         }
         else
         {

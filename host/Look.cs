@@ -12,6 +12,13 @@ using Object = UnityEngine.Object;
 
 public static class Look
 {
+    /// A level's grid is on screen, over the map.
+    public static bool InLevel()
+    {
+        XManager xm = Object.FindObjectOfType<XManager>();
+        return xm != null && xm.GridCells.Count > 0;
+    }
+
     public static string Screen()
     {
         var sb = new StringBuilder();
@@ -22,7 +29,7 @@ public static class Look
         }
         WorldManager wm = Object.FindObjectOfType<WorldManager>();
         XManager xm = Object.FindObjectOfType<XManager>();
-        bool inLevel = xm != null && xm.GridCells.Count > 0;
+        bool inLevel = InLevel();
         if (inLevel)
         {
             Level(sb, xm);
