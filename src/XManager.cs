@@ -368,18 +368,18 @@ public class XManager : MonoBehaviour
     {
         yield return new WaitForSeconds(0.01f);
         // Every critter still active or visible is removed in random order, two per frame.
-        var organisedList = _XFromCannon.ToList();
-        StaticGameTools.Shuffle(organisedList);
+        var shuffledXs = _XFromCannon.ToList();
+        StaticGameTools.Shuffle(shuffledXs);
         int a = 0;
         bool shouldwait = true;
-        while (a < organisedList.Count)
+        while (a < shuffledXs.Count)
         {                
-                if (organisedList[a].isActive || organisedList[a].gameObject.activeInHierarchy)
+                if (shuffledXs[a].isActive || shuffledXs[a].gameObject.activeInHierarchy)
                 {
 
                 // The outro path: the critter plays its outro and lets its flower star go before EndLevel
                 // destroys it.
-                StartCoroutine(organisedList[a].RemoveTheX(false, 0f, false, true));
+                StartCoroutine(shuffledXs[a].RemoveTheX(false, 0f, false, true));
 
                        
                         if (shouldwait)
@@ -501,7 +501,7 @@ public class XManager : MonoBehaviour
                 // Seed grid values 0 to 3 are colours; any other value leaves the cell empty. Pool
                 // critters are taken in order, and the pool has ten more than the grid has cells,
                 // so one per cell cannot run out.
-                if (col >= 0 && col < 4)
+                if (col >= 0 && col < GameManager.NumberOfColours)
                 {
                     GridCell gridCell = FindCell(a, b);
                     var xPopBack = _XFromCannon[seeds].GetComponent<X>();
@@ -556,7 +556,7 @@ public class XManager : MonoBehaviour
 		}
 	}
 
-	private int GetNumberOFNormalSeeds
+	private int GetNumberOFFreeNormalCells
 	{
 		get
 		{
@@ -619,7 +619,7 @@ public class XManager : MonoBehaviour
 		yield return new WaitForSeconds(1f);
         _Game._GameGUI._TargetShapes.HideShape();
 
-        int seedsInGrid = GetNumberOFNormalSeeds;
+        int seedsInGrid = GetNumberOFFreeNormalCells;
 
         // Each capture and refill turn handles 70% of the Normal or Bubble cells, rounded and
         // clamped to 1..15. 48 such cells give 34, clamped to 15; 4 cells give 3 (2.8 rounded).
@@ -652,7 +652,7 @@ public class XManager : MonoBehaviour
                 case 1:
                     yield return new WaitUntil(() => !_GridRestructure.checkingSlides);
                     // Counts Normal or Bubble cells that are not in use.
-                    seedsInGrid = GetNumberOFNormalSeeds;
+                    seedsInGrid = GetNumberOFFreeNormalCells;
                     yield return StartCoroutine(SpawnEndOfLevelXs(1f, true, numberToPopEachTurn, swipesRemaining, seedsInGrid, false));
                     yield return new WaitUntil(() => endOfLevelSpawnXs);
                     yield return new WaitForEndOfFrame();
@@ -674,7 +674,7 @@ public class XManager : MonoBehaviour
     /// <summary>
     /// Returns true when num is in the list.
     /// </summary>
-    bool CheckNumberIsntIncluded(int num, List<int> array)
+    bool CheckNumberIsIncluded(int num, List<int> array)
     {
         for (int a = 0; a < array.Count; a++)
         {
@@ -1006,13 +1006,11 @@ public class XManager : MonoBehaviour
                     _gridCell[i].backgroundScript.SetGridState(_GridLevel.array2Da[rows, columns]);
                     _GridLevel.gridCell2D[rows, columns] = _gridCell[i];
                     
-                    // 3 is Block, and 8 and 9 are Slide_Left and Slide_Right, by their position in
-                    // GridStateNumbers. Reordering the enum breaks these checks.
-                    if (_GridLevel.array2Da[rows, columns] == 3)
+                    if (_GridLevel.array2Da[rows, columns] == (int)GridStateNumbers.Block)
                     {
                         _blocks.Add(_gridCell[i]);
                     }
-                    else if (_GridLevel.array2Da[rows, columns] == 8 || _GridLevel.array2Da[rows, columns] == 9)
+                    else if (_GridLevel.array2Da[rows, columns] == (int)GridStateNumbers.Slide_Left || _GridLevel.array2Da[rows, columns] == (int)GridStateNumbers.Slide_Right)
                     {
                         _slides.Add(_gridCell[i]);
                     }
@@ -1093,7 +1091,7 @@ public class XManager : MonoBehaviour
 
             bool foundBlocker = false;
 
-            int[] follows = new int[] { cellsToChange[d].column - 1, cellsToChange[d].column + 1   };
+            int[] neighbourCols = new int[] { cellsToChange[d].column - 1, cellsToChange[d].column + 1   };
             while (lrows < numberOfRows && foundBlocker == false)
             {
                 if(lrows >= numberOfRows)
@@ -1103,22 +1101,22 @@ public class XManager : MonoBehaviour
                 GridCell checkCell = FindCell(lrows, cellsToChange[d].column);
                 if (!IsAColumnBlock(checkCell.gridState))
                 {
-                    for (int a = 0; a < follows.Length; a++)
+                    for (int a = 0; a < neighbourCols.Length; a++)
                     {
-                        if(follows[a] < 0 || follows[a] >= numberOfColums)
+                        if(neighbourCols[a] < 0 || neighbourCols[a] >= numberOfColums)
                         {
                             continue;
                         }
-                        var follow = FindCell(lrows, follows[a]);
-                        if (IsASlide(follow.gridState))
+                        var neighbour = FindCell(lrows, neighbourCols[a]);
+                        if (IsASlide(neighbour.gridState))
                         {
-                            if(a == 0 && follow.gridState == (int)GridStateNumbers.Slide_Right)
+                            if(a == 0 && neighbour.gridState == (int)GridStateNumbers.Slide_Right)
                             {
                                 cellsToChange[d].backgroundScript.cellHideMode = XBackground.CellHideMode.keep;
                                 foundBlocker = true;
                                 break;
                             }
-                            if(a == 1 && follow.gridState == (int)GridStateNumbers.Slide_Left)
+                            if(a == 1 && neighbour.gridState == (int)GridStateNumbers.Slide_Left)
                             {
                                 cellsToChange[d].backgroundScript.cellHideMode = XBackground.CellHideMode.keep;
                                 foundBlocker = true;
@@ -1188,7 +1186,7 @@ public class XManager : MonoBehaviour
             // are restated.
             _gridCell[d].backgroundScript.SetGridState(_GridLevel.array2Da[rows, columns]);
 
-            if (_GridLevel.array2Da[rows, columns] == 3)
+            if (_GridLevel.array2Da[rows, columns] == (int)GridStateNumbers.Block)
             {
                 _blocks.Add(_gridCell[d]);
             }
@@ -1257,12 +1255,12 @@ public class XManager : MonoBehaviour
                 // Only the front preview is moved and tweened; the loop just cancels tweens on the
                 // rest.
                 showingXs[0].transform.position = JumpToPos.position;
-                LeanTween.value(showingXs[0].gameObject, updateValueExampleCallback, 0f, 1f, 0.25f).setEase(LeanTweenType.easeInOutBack).setDelay(0f);
+                LeanTween.value(showingXs[0].gameObject, OnSpawningInTweenUpdate, 0f, 1f, 0.25f).setEase(LeanTweenType.easeInOutBack).setDelay(0f);
             }
         }
     }
 
-    void updateValueExampleCallback(float val, float ratio)
+    void OnSpawningInTweenUpdate(float val, float ratio)
     {
         // The front critter may bounce once the tween callback's ratio reaches 0.65.
         if(ratio >= 0.65f)
@@ -1372,17 +1370,17 @@ public class XManager : MonoBehaviour
         gridCell.BackgroundScript.RemoveFromNextCell();
 
         // The next free cell above, in this column, becomes its drop target.
-        var tempCell_1 = GetAvailableCell(gridCell.row + 1, gridCell.column, true);
-        if (tempCell_1 != null)
+        var cellAbove = GetAvailableCell(gridCell.row + 1, gridCell.column, true);
+        if (cellAbove != null)
         {
-            if (tempCell_1.row < numberOfRows)
+            if (cellAbove.row < numberOfRows)
             {
-                if (!_FirstCells.Contains(tempCell_1))
+                if (!_FirstCells.Contains(cellAbove))
                 {
-                    if (!tempCell_1.inUse)
+                    if (!cellAbove.inUse)
                     {
-                        tempCell_1.BackgroundScript.AddToNextCell();
-                        _FirstCells.Add(tempCell_1);
+                        cellAbove.BackgroundScript.AddToNextCell();
+                        _FirstCells.Add(cellAbove);
                     }
                 }
             }
@@ -1396,10 +1394,10 @@ public class XManager : MonoBehaviour
 
     /// <summary>
     /// When checkForBlock is set and the column has a block, the search starts just above the
-    /// highest block and v is ignored. Cells that are not Normal or Bubble are stepped over.
+    /// highest block and startRow is ignored. Cells that are not Normal or Bubble are stepped over.
     /// Returns the first free cell, or null past the grid.
     /// </summary>
-    private GridCell GetAvailableCell(int v, int col, bool checkForBlock = true)
+    private GridCell GetAvailableCell(int startRow, int col, bool checkForBlock = true)
     {
         bool found = false;
         int hasBlockerIndex = -1;
@@ -1418,7 +1416,7 @@ public class XManager : MonoBehaviour
             GridCell grid = null;
             if (!checkForBlock)
             {
-                grid = FindCell(v + itteration, col);
+                grid = FindCell(startRow + itteration, col);
             }
             else
             {
@@ -1428,7 +1426,7 @@ public class XManager : MonoBehaviour
                 }
                 else
                 {
-                    grid = FindCell(v + itteration, col);
+                    grid = FindCell(startRow + itteration, col);
                 }
             }
 
@@ -1470,10 +1468,10 @@ public class XManager : MonoBehaviour
     private int removeIterations = 0;
 
     /// <summary>
-    /// This overload returns the first Normal or Bubble cell from row v upward, whether or not it
+    /// This overload returns the first Normal or Bubble cell from row startRow upward, whether or not it
     /// is in use.
     /// </summary>
-    private GridCell GetAvailableCell(int v, int col)
+    private GridCell GetAvailableCell(int startRow, int col)
     {
         bool found = false;
 
@@ -1481,7 +1479,7 @@ public class XManager : MonoBehaviour
 
         while (!found)
         {
-            GridCell grid = FindCell(v + itteration, col);
+            GridCell grid = FindCell(startRow + itteration, col);
 
             if (grid != null)
             {
@@ -1952,20 +1950,20 @@ public class XManager : MonoBehaviour
     /// </summary>
     internal bool CheckCellIsAnAvailableType_AndInUse(GridCell cell, bool checkCellIsInUse = false, bool checkIsNonTrappedSeedSell = true)
     {
-        bool test = false;
+        bool isAvailableType = false;
         if (checkIsNonTrappedSeedSell)
         {
             if (IsNonTrappedSeedCell(cell.gridState))
             {
-                test = true;
+                isAvailableType = true;
             }
         }
         else
         {
-            test = true;
+            isAvailableType = true;
         }
 
-        if (test)
+        if (isAvailableType)
         {
             if (checkCellIsInUse == false)
             {
