@@ -97,7 +97,7 @@ public class XBackground : MonoBehaviour
     {
         Invoke("HideNoInteractionAnimPlay", removeTime);
         // gridState becomes 2 immediately, while the hide animation only starts after removeTime.
-        _GridCell.gridState = 2;
+        _GridCell.gridState = (int)XManager.GridStateNumbers.Empty;
 
     }
 
@@ -109,7 +109,7 @@ public class XBackground : MonoBehaviour
 
     public void SetNoInteractionState()
     {
-        SetGridState(2);
+        SetGridState((int)XManager.GridStateNumbers.Empty);
     }
 
 
@@ -166,7 +166,7 @@ public class XBackground : MonoBehaviour
     public void CellNotInUseTapFeedback()
     {
         // Tap feedback only plays for states 0, 1, 4 and 5, and only on an empty cell.
-        if (_GridCell.gridState == 1 || _GridCell.gridState == 0 ||_GridCell.gridState == 4 || _GridCell.gridState == 5)
+        if (_GridCell.gridState == (int)XManager.GridStateNumbers.Bubble || _GridCell.gridState == (int)XManager.GridStateNumbers.Normal ||_GridCell.gridState == (int)XManager.GridStateNumbers.Glass_01 || _GridCell.gridState == (int)XManager.GridStateNumbers.Glass_02)
         {
             if (!_GridCell.inUse)
             {
@@ -225,14 +225,12 @@ public class XBackground : MonoBehaviour
 
         }
         hasBubble = false;
-        SetGridState(0);
+        SetGridState((int)XManager.GridStateNumbers.Normal);
     }
 
     float CheckDistance()
     {
-        float meu = Vector2.Distance(transform.position, _GridCell._X_.transform.position);
-        
-        return meu;
+        return Vector2.Distance(transform.position, _GridCell._X_.transform.position);
     }
 
     IEnumerator CheckDistanceFromBubble()
@@ -260,8 +258,8 @@ public class XBackground : MonoBehaviour
         {
             hasBubble = false;
             // Swaps the bubble child for the plain child and sets gridState to 0.
-            RemoveSpecific(1);
-            ActivateSpecific(0);
+            RemoveSpecific((int)XManager.GridStateNumbers.Bubble);
+            ActivateSpecific((int)XManager.GridStateNumbers.Normal);
         }
 
 
@@ -299,7 +297,7 @@ public class XBackground : MonoBehaviour
     internal void SetGridState(int v)
     {
         // Only state 1 sets hasBubble. Other states leave the flag as it is.
-        if (v == 1)
+        if (v == (int)XManager.GridStateNumbers.Bubble)
         {
             hasBubble = true;
             animator.SetTrigger("HasBubble");
@@ -353,15 +351,15 @@ public class XBackground : MonoBehaviour
         animator.SetTrigger("icepop");
 
         // Each ice tier has its own clip. Any other state pops without sound.
-        if(gridState == 4)// 4 = ice t1
+        if(gridState == (int)XManager.GridStateNumbers.Glass_01)// 4 = ice t1
         {
             _ObjectSounds.PlayClip(55);
         }
-        else if(gridState == 5) // 5 = ice t2
+        else if(gridState == (int)XManager.GridStateNumbers.Glass_02) // 5 = ice t2
         {
             _ObjectSounds.PlayClip(54);
         }
-        else if(gridState == 6) // 6 = ice t3
+        else if(gridState == (int)XManager.GridStateNumbers.Glass_03) // 6 = ice t3
         {
             _ObjectSounds.PlayClip(53);
         }
