@@ -297,9 +297,9 @@ public class X : MonoBehaviour
         }
     }
 
-    internal void ShuffleMode(bool v)
+    internal void ShuffleMode(bool shrink)
     {
-        if (v)
+        if (shrink)
         {
             // The shuffle shrinks the critter to zero over 0.5 s. The reverse path recolours the
             // flower star and then grows the critter back to full size.
