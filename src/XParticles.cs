@@ -69,9 +69,9 @@ public class XParticles : MonoBehaviour
 					// Moves a fixed fraction of the remaining gap each frame. For example, speed 5
 					// at 60 fps closes about 8% per frame, so the 0.3 threshold is what actually
 					// ends the flight.
-					Vector3 moveDir = Vector2.Lerp(iter.position, TargetPositionOrthographic, (Time.deltaTime * speed));
-					moveDir.z = this.transform.position.z;
-					iter.position = moveDir;
+					Vector3 newPos = Vector2.Lerp(iter.position, TargetPositionOrthographic, (Time.deltaTime * speed));
+					newPos.z = this.transform.position.z;
+					iter.position = newPos;
 					particles[i] = iter;
 				}
 
