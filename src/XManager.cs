@@ -2060,8 +2060,8 @@ public class XManager : MonoBehaviour
     {
         for (int a = 0; a < _XFromCannon.Length; a++)
         {
-            X slideCritter = _XFromCannon[a];
-            if (!slideCritter.isActive && !slideCritter.hasShot)
+            X critter = _XFromCannon[a];
+            if (!critter.isActive && !critter.hasShot)
             {
                 int getColour;
                 if (setColors.Count <= 0)
@@ -2074,8 +2074,8 @@ public class XManager : MonoBehaviour
                     setColors.RemoveAt(0);
                 }
 
-				slideCritter.isActive = true;
-                slideCritter.colourX = getColour;
+				critter.isActive = true;
+                critter.colourX = getColour;
                
 				return _XFromCannon[a];
             }
