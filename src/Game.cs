@@ -45,8 +45,8 @@ public class Game : MonoBehaviour
     /// Starts at NEWROUNDPROCESS, so MUpdate ignores input until MStart, MContinue or MReset sets
     /// PLAYERINPUT.
     /// </summary>
-    int gameInputMode = 3;
-    public int previousMode = 3;
+    int gameInputMode = NEWROUNDPROCESS;
+    public int previousMode = NEWROUNDPROCESS;
 
     public static float widthPerc;
     public static float heightPerc;
@@ -190,7 +190,7 @@ public class Game : MonoBehaviour
         _ShapeManScript.MStart();
         _GameManager.Begin();
         _BinSoundManager.BeginGame();
-        GameInputMode = 0;
+        GameInputMode = PLAYERINPUT;
         MenuBtn.SetActive(true);
     }
     // ------------------------------------------------------------
@@ -207,7 +207,7 @@ public class Game : MonoBehaviour
         _RM.StartRoundReset();
         _XManScript.MStart();
         _ShapeManScript.MStart();
-        GameInputMode = 0;
+        GameInputMode = PLAYERINPUT;
         _GameManager.MenuUnPauseGame();
         MenuBtn.SetActive(true);
     }
@@ -267,7 +267,7 @@ public class Game : MonoBehaviour
         _GameManager.Begin();
         _GameManager.MenuUnPauseGame();
 
-        GameInputMode = 0;
+        GameInputMode = PLAYERINPUT;
     }
     // ------------------------------------------------------------
 
@@ -509,31 +509,31 @@ public class Game : MonoBehaviour
     {
         if (_TouchedObject.tag == "XB" && firstRay)
         {
-            XBackground __X = _TouchedObject.GetComponent<XBackground>();
-            if (__X._X_ != null)
+            XBackground touchedBackground = _TouchedObject.GetComponent<XBackground>();
+            if (touchedBackground._X_ != null)
             {
-                StartShapeSwiping(__X._X_);
+                StartShapeSwiping(touchedBackground._X_);
             }
             else
             {
                 
-                if (_XManScript.GridCells.Contains(__X._GridCell))
+                if (_XManScript.GridCells.Contains(touchedBackground._GridCell))
                 {
                     // An empty seed cell fires the cannon down its column, unless that column is
                     // currently sliding.
-                    if (XManager.IsNonTrappedSeedCell(__X._GridCell.gridState))
+                    if (XManager.IsNonTrappedSeedCell(touchedBackground._GridCell.gridState))
                     {
 
                         for (int i = 0; i < _XManScript.FirstCells.Count; i++)
                         {
-                            if (_XManScript.FirstCells[i].column == __X._GridCell.column && !_XManScript._ColsActiveInSliding.Contains(__X._GridCell.column))
+                            if (_XManScript.FirstCells[i].column == touchedBackground._GridCell.column && !_XManScript._ColsActiveInSliding.Contains(touchedBackground._GridCell.column))
                             {
                                 // Feedback plays only when a shot is possible. The fire override
                                 // is still requested either way.
                                 if (_CFire.canShoot && !_CFire.isShooting)
                                 {
                                     // do first X feedback
-                                    _XManScript.NonUsedCellFeedback(__X._GridCell);
+                                    _XManScript.NonUsedCellFeedback(touchedBackground._GridCell);
                                 }
 
                                 _CFire.TargetGridCell = _XManScript.FirstCells[i];
@@ -544,11 +544,11 @@ public class Game : MonoBehaviour
                     }
                     else
                     {
-                        if (!_XManScript._ColsActiveInSliding.Contains(__X._GridCell.column))
+                        if (!_XManScript._ColsActiveInSliding.Contains(touchedBackground._GridCell.column))
                         {
-                            if (__X._GridCell.gridState == 7)
+                            if (touchedBackground._GridCell.gridState == (int)XManager.GridStateNumbers.Rotation_0)
                             {
-                                _XManScript._CellRotation.BeginRotatingCells(ref __X);
+                                _XManScript._CellRotation.BeginRotatingCells(ref touchedBackground);
                                 gameplayMode = ROTATING;
                             }
                         }
@@ -568,8 +568,7 @@ public class Game : MonoBehaviour
         hit = Physics2D.Raycast(mainCam.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
         if (hit.collider != null)
         {
-            GameObject ouch = hit.collider.gameObject;
-            return ouch;
+            return hit.collider.gameObject;
         }
 
         return null;
@@ -594,7 +593,7 @@ public class Game : MonoBehaviour
         _BinSoundManager.EndGame();
         EndProcessing = true;
         // Input is set to PAUSED directly, so touches stop during the end animation.
-        gameInputMode = 1;
+        gameInputMode = PAUSED;
 
         if (PlayTutorialMode)
         {
@@ -615,7 +614,7 @@ public class Game : MonoBehaviour
     {
         _BinSoundManager.EndGame();
         EndProcessing = true;
-        gameInputMode = 1;
+        gameInputMode = PAUSED;
         
         MenuBtn.SetActive(false);
         yield return _XManScript.StartCoroutine(_XManScript.AnimateCells(false));
