@@ -616,11 +616,11 @@ public class ShuffleManager : MonoBehaviour {
 	{
 		List<GridCell> availableSeeds = new List<GridCell>();
 
-		for (int newP = 0; newP < gridCells.Count; newP++)
+		for (int i = 0; i < gridCells.Count; i++)
 		{
-			if (gridCells[newP].inUse && XManager.IsNonTrappedSeedCell(gridCells[newP].gridState) && !pickedShape.Contains(gridCells[newP]))
+			if (gridCells[i].inUse && XManager.IsNonTrappedSeedCell(gridCells[i].gridState) && !pickedShape.Contains(gridCells[i]))
 			{
-				availableSeeds.Add(gridCells[newP]);
+				availableSeeds.Add(gridCells[i]);
 			}
 		}
 
@@ -637,7 +637,7 @@ public class ShuffleManager : MonoBehaviour {
 		GridCell currentGrid = null;
 		bool found = false;
 		List<GridCell> shapeGrid = new List<GridCell>();
-		int checkTotalAvailable = 0; //last ones in array are higher distance from grids
+		int icePlacementCount = 0; //last ones in array are higher distance from grids
 
 		for (int i = 0; i < cellsToLookThrough.Count; i++)
 		{
@@ -655,18 +655,18 @@ public class ShuffleManager : MonoBehaviour {
 				found = false;
 				for (int j = 0; j < shapeToFind.numberOfCombination; j++)
                 {
-                    bool foundSeedDrop = false;
+                    bool foundIce = false;
                     for (int p = 0; p < shapeToFind.combinationLength[0]; p++)
                     {
 						//The new cell is changed and onlya dded if it passes check
 						currentGrid = _Xman.FindCellReShuffleViaDir(shapeGrid[shapeGrid.Count - 1], shapeToFind.swipeCombination[j, p], availableGridSpaces.Count, true);
 						if (currentGrid != null)
 						{
-                            if (!foundSeedDrop)
+                            if (!foundIce)
                             {
                                 // Records whether any added cell is an ice block; those placements
                                 // go to the back of the list.
-                                foundSeedDrop = XManager.IsIceBlock(currentGrid.gridState);
+                                foundIce = XManager.IsIceBlock(currentGrid.gridState);
                             }
 
                             shapeGrid.Add(currentGrid);
@@ -678,20 +678,20 @@ public class ShuffleManager : MonoBehaviour {
 								found = true; //break out of this //if complete
 								List<GridCell> gridToAdd = new List<GridCell>();
 								gridToAdd = shapeGrid.ToList();
-                                if (!foundSeedDrop)
+                                if (!foundIce)
                                 {
                                     int last = availableGridSpaces.Count;
                                     // Ice-free placements go to a random slot before the ice ones.
                                     // Example: 3 ice-free and 2 ice placements give Range(0, 4),
                                     // so slots 0 to 3, because the upper bound is excluded.
-                                    int random = UnityEngine.Random.Range(0, last - checkTotalAvailable + 1);
+                                    int random = UnityEngine.Random.Range(0, last - icePlacementCount + 1);
                                     availableGridSpaces.Insert(random, gridToAdd);
                                 }
                                 else
                                 {
                                     int last = availableGridSpaces.Count;
                                     availableGridSpaces.Insert(last, gridToAdd);
-                                    checkTotalAvailable++;
+                                    icePlacementCount++;
                                 }
 								break; //move onto the next cell since we already found a complete shape
 							}
