@@ -80,7 +80,7 @@ public class GridRestructure : MonoBehaviour {
                         // A state 4 block is cleared to state 0 in IceBlockCellLogic and is only
                         // marked swiped. Other ice states go through _cellComb like ordinary
                         // seeds.
-                        if (CellCombination[i].gridState != 4) {
+                        if (CellCombination[i].gridState != (int)XManager.GridStateNumbers.Glass_01) {
                             if (!_cellComb.Contains(CellCombination[i])) {
                                 _cellComb.Add(CellCombination[i]);
                             }
@@ -217,9 +217,9 @@ public class GridRestructure : MonoBehaviour {
                     // A seed set to the launcher must not be moved until that is released.
                     yield return new WaitUntil(() => xScipt.SnapScript_.isSetToLauncher == false);
                     int cellLeftOrRight = 0;
-                    if (_Xman._slides[i].gridState ==  8) {
+                    if (_Xman._slides[i].gridState ==  (int)XManager.GridStateNumbers.Slide_Left) {
                         cellLeftOrRight = -1;
-                    } else if (_Xman._slides[i].gridState == 9) {
+                    } else if (_Xman._slides[i].gridState == (int)XManager.GridStateNumbers.Slide_Right) {
                         cellLeftOrRight = 1;
                     }
                     // State 8 looks one column left and state 9 one column right. Any other state
@@ -546,14 +546,14 @@ public class GridRestructure : MonoBehaviour {
                 StartCoroutine(_iceBlockCells[i].backgroundScript.PopIce(_iceBlockCells[i].gridState, removeTime));
                 // State 4 is cleared to 0 and counted as removed glass. States 5 and 6 only step
                 // down by one.
-                if (_iceBlockCells[i].gridState == 4) {
+                if (_iceBlockCells[i].gridState == (int)XManager.GridStateNumbers.Glass_01) {
                     _RMC.RemoveGlass(_iceBlockCells[i].colourX);
-                    _iceBlockCells[i].backgroundScript.SetGridState(0);
+                    _iceBlockCells[i].backgroundScript.SetGridState((int)XManager.GridStateNumbers.Normal);
                     _iceBlockCells[i]._X_.IceBlockActivate(false);
-                } else if (_iceBlockCells[i].gridState == 5) {
+                } else if (_iceBlockCells[i].gridState == (int)XManager.GridStateNumbers.Glass_02) {
                     _iceBlockCells[i].backgroundScript.SetGridState(_iceBlockCells[i].gridState - 1);
                     _iceBlockCells[i]._X_.IceBlockPop();
-                } else if (_iceBlockCells[i].gridState == 6) {
+                } else if (_iceBlockCells[i].gridState == (int)XManager.GridStateNumbers.Glass_03) {
                     _iceBlockCells[i].backgroundScript.SetGridState(_iceBlockCells[i].gridState - 1);
                     _iceBlockCells[i]._X_.IceBlockPop();
                 }
@@ -571,26 +571,26 @@ public class GridRestructure : MonoBehaviour {
         // A zero delay, so the seeds start moving at once.
         float time = 0;
         int col = rotationCell.column;
-        GridCell cellAbove = null;
+        GridCell adjacentCell = null;
         if (below) {
-            cellAbove = _Xman.FindCell(rotationCell.row - 1, col);
+            adjacentCell = _Xman.FindCell(rotationCell.row - 1, col);
         } else {
-            cellAbove = _Xman.FindCell(rotationCell.row + 1, col);
+            adjacentCell = _Xman.FindCell(rotationCell.row + 1, col);
         }
 
-        if (cellAbove == null) {
+        if (adjacentCell == null) {
             return;
         }
         List<GridCell> allCellsInColum = new List<GridCell>();
         GetAllCellsInColumns(ref allCellsInColum, col);
         List<GridCell> unswipedCells = new List<GridCell>();
-        List<GridCell> swipedCells = new List<GridCell>() { cellAbove };
+        List<GridCell> swipedCells = new List<GridCell>() { adjacentCell };
 
         List<X> unswipedXs = new List<X>();
         List<int> nonDropLocations = new List<int>();
         DefineAndOrderCells(ref allCellsInColum, col, ref unswipedCells, ref unswipedXs, ref swipedCells, ref nonDropLocations);
         List<int> newDestinations = new List<int>();
-        SetNewDestinations(ref newDestinations, ref allCellsInColum, ref unswipedXs, col, ref nonDropLocations, ref swipedCells, ref swipedCells, cellAbove);
+        SetNewDestinations(ref newDestinations, ref allCellsInColum, ref unswipedXs, col, ref nonDropLocations, ref swipedCells, ref swipedCells, adjacentCell);
 
         ReOrderSeeds(ref unswipedXs, ref newDestinations, ref time, col);
 
