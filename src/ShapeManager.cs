@@ -228,7 +228,7 @@ public class ShapeManager : MonoBehaviour {
     /// </summary>
     private void AddSquare()
     {
-        direction[,] tct = new direction[8, 4]
+        direction[,] combinations = new direction[8, 4]
         {
             {direction.right, direction.down, direction.left, direction.up },
             {direction.down, direction.left, direction.up, direction.right },
@@ -240,14 +240,14 @@ public class ShapeManager : MonoBehaviour {
             {direction.down, direction.right, direction.up, direction.left}
         };
         // The 8 must equal the table's row count.
-        _Shapes[0] = new Shape(ShapeNumbers.Square, tct, 8, new int[] { 3, 4 }, 3, 4, 45);
+        _Shapes[(int)ShapeNumbers.Square] = new Shape(ShapeNumbers.Square, combinations, 8, new int[] { 3, 4 }, 3, 4, 45);
     }
 
     
     private void AddZ()
     {
         // Four rotations of the Z, each in two mirrored forms.
-        direction[,] tct = new direction[8,3]
+        direction[,] combinations = new direction[8,3]
         {
             {direction.down, direction.right, direction.down },
             {direction.right, direction.up, direction.right },
@@ -258,19 +258,19 @@ public class ShapeManager : MonoBehaviour {
             {direction.right, direction.down, direction.right },
             {direction.left, direction.up, direction.left}
         };
-        _Shapes[1] = new Shape(ShapeNumbers.Z, tct, 8, new int[] { 3 }, 3, 3, 55);
+        _Shapes[(int)ShapeNumbers.Z] = new Shape(ShapeNumbers.Z, combinations, 8, new int[] { 3 }, 3, 3, 55);
     }
 
     private void AddLine()
     {
-        direction[,] tct = new direction[4,3]
+        direction[,] combinations = new direction[4,3]
         {
             {direction.down, direction.down, direction.down },
             {direction.up, direction.up, direction.up },
             {direction.left, direction.left, direction.left},
             {direction.right, direction.right, direction.right}
         };
-        _Shapes[2] = new Shape(ShapeNumbers.Line, tct, 4, new int[] { 3 }, 3, 3, 65);
+        _Shapes[(int)ShapeNumbers.Line] = new Shape(ShapeNumbers.Line, combinations, 4, new int[] { 3 }, 3, 3, 65);
     }
 
     /// <summary>
@@ -278,20 +278,20 @@ public class ShapeManager : MonoBehaviour {
     /// </summary>
     private void Add3Line()
     {
-        direction[,] tct = new direction[4, 2]
+        direction[,] combinations = new direction[4, 2]
         {
             {direction.down, direction.down },
             {direction.up, direction.up},
             {direction.left, direction.left},
             {direction.right, direction.right}
         };
-        _Shapes[6] = new Shape(ShapeNumbers.ThreeLine, tct, 4, new int[] { 2 }, 2, 2, 80);
+        _Shapes[(int)ShapeNumbers.ThreeLine] = new Shape(ShapeNumbers.ThreeLine, combinations, 4, new int[] { 2 }, 2, 2, 80);
     }
 
     private void AddL()
     {
         // 16 rows: each L in all four rotations, mirrored, and traced from either end.
-        direction[,] tct = new direction[16, 3]
+        direction[,] combinations = new direction[16, 3]
         {
             {direction.down, direction.down, direction.right },
             {direction.down, direction.left, direction.left},
@@ -310,13 +310,13 @@ public class ShapeManager : MonoBehaviour {
             {direction.right, direction.up, direction.up },
             {direction.up, direction.left, direction.left}
         };
-        _Shapes[3] = new Shape(ShapeNumbers.L, tct, 16, new int[] {3}, 3, 3, 70);
+        _Shapes[(int)ShapeNumbers.L] = new Shape(ShapeNumbers.L, combinations, 16, new int[] {3}, 3, 3, 70);
     }
 
     private void AddCorner()
     {
         // Two moves at right angles, so 3 pieces forming a bend.
-        direction[,] tct = new direction[8, 2]
+        direction[,] combinations = new direction[8, 2]
         {
             {direction.right, direction.up },
             {direction.right, direction.down},
@@ -328,20 +328,20 @@ public class ShapeManager : MonoBehaviour {
             {direction.up, direction.left},
             {direction.up, direction.right}
         };
-        _Shapes[4] = new Shape(ShapeNumbers.Corner, tct, 8, new int[] { 2 }, 2, 2, 80);
+        _Shapes[(int)ShapeNumbers.Corner] = new Shape(ShapeNumbers.Corner, combinations, 8, new int[] { 2 }, 2, 2, 80);
     }
 
     private void AddDash()
     {
         // A single move covering two adjacent pieces, one row per direction.
-        direction[,] tct = new direction[4, 1]
+        direction[,] combinations = new direction[4, 1]
         {
             {direction.right },
             {direction.left},
             {direction.up },
             {direction.down}
         };
-        _Shapes[5] = new Shape(ShapeNumbers.Dash, tct, 4, new int[] { 1 }, 1,1,100);
+        _Shapes[(int)ShapeNumbers.Dash] = new Shape(ShapeNumbers.Dash, combinations, 4, new int[] { 1 }, 1,1,100);
     }
 
     void Update()
@@ -388,17 +388,17 @@ public class ShapeManager : MonoBehaviour {
         }
 
         int minRange = 0;
-        int rangeRange = 0;
+        int totalChance = 0;
         for (int i = 0; i < avS.Count; i++)
         {
-            minRange = rangeRange;
-            rangeRange += _Shapes[(avS[i])].GetRandomChance();
-            _Shapes[(avS[i])].SetRandomRange(minRange, rangeRange);
+            minRange = totalChance;
+            totalChance += _Shapes[(avS[i])].GetRandomChance();
+            _Shapes[(avS[i])].SetRandomRange(minRange, totalChance);
         }
 
         // The int overload of Random.Range excludes the max, so rand is below the total.
-        int rand = Random.Range(0, rangeRange);
-        int rangeVal = 0;
+        int rand = Random.Range(0, totalChance);
+        int pickedIndex = 0;
         // Slice bounds are inclusive at both ends, so a shared boundary value matches two shapes.
         // The later shape wins because the loop keeps the last match. avS must not be empty, or
         // avS[0] throws.
@@ -406,11 +406,11 @@ public class ShapeManager : MonoBehaviour {
         {
             if (rand >= _Shapes[(avS[i])].GetRandomRangeMin() && rand <= _Shapes[(avS[i])].GetRandomRangeMax())
             {
-                rangeVal = i;
+                pickedIndex = i;
             }
         }
         
-        _nextShape.Add(avS[rangeVal]);
+        _nextShape.Add(avS[pickedIndex]);
     }
 
     /// <summary>
@@ -441,7 +441,7 @@ public class ShapeManager : MonoBehaviour {
     public bool CheckingTheShape(List<direction> combination, List<GridCell> cellCombination)
     {
         bool tc = false;
-        int num = 0;
+        int matchedMoves = 0;
         direction[] chk = new direction[combination.Count];
         int highestShapeNum = CurrentShape.highestShapeNumSwipes;
         int lowestShapeNum = CurrentShape.lowestShapeNumSwipes;
@@ -478,8 +478,8 @@ public class ShapeManager : MonoBehaviour {
                             }
                             if (_Shapes[id].swipeCombination[i, len] == chk[len])
                             {
-                                num++;
-                                if (num >= chk.Length && num == _Shapes[id].combinationLength[lenc])
+                                matchedMoves++;
+                                if (matchedMoves >= chk.Length && matchedMoves == _Shapes[id].combinationLength[lenc])
                                 {
                                     if (lowestShapeNum == highestShapeNum)
                                     {
@@ -488,7 +488,7 @@ public class ShapeManager : MonoBehaviour {
                                     }
                                     else
                                     {
-                                        if (num >= lowestShapeNum && chk.Length == highestShapeNum)
+                                        if (matchedMoves >= lowestShapeNum && chk.Length == highestShapeNum)
                                         {
                                             if (_Shapes[id].swipeCombination[i, len + 1] == chk[len + 1])
                                             {
@@ -508,7 +508,7 @@ public class ShapeManager : MonoBehaviour {
                             {
                                 // On any differing move this row is abandoned and the next row is
                                 // tried.
-                                num = 0;
+                                matchedMoves = 0;
                                 break;
                             }
                         }
