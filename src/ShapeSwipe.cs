@@ -58,11 +58,11 @@ public class ShapeSwipe : MonoBehaviour {
     {
         if (Input.GetMouseButton(0))
         {
-            X hasHitX = DoRaycast();
+            X hitX = DoRaycast();
 
-            if (hasHitX != null)
+            if (hitX != null)
             {
-                AddSwapCell(hasHitX);
+                AddSwapCell(hitX);
             }
         }
     }
@@ -71,7 +71,7 @@ public class ShapeSwipe : MonoBehaviour {
     /// Only in-use neighbours of the last traced cell are hit-tested. combinationCell must be
     /// non-empty.
     /// </summary>
-    private X Do_Raycast()
+    private X RaycastNeighbours()
     {
         List<GridCell> neighbours = GetNeighbours(combinationCell[combinationCell.Count - 1]);
         Vector2 vec = _Game.mainCam.ScreenToWorldPoint(Input.mousePosition);
@@ -121,11 +121,11 @@ public class ShapeSwipe : MonoBehaviour {
                 break;
 
             case 2:
-                X hasHitX = Do_Raycast();
+                X hitX = RaycastNeighbours();
 
-                if (hasHitX != null)
+                if (hitX != null)
                 {
-                    currentHitX = hasHitX;
+                    currentHitX = hitX;
                     caseSwitch = 3;
                 }
                 else if (!Input.GetMouseButton(0) && combinationCell.Count < 1)
@@ -337,12 +337,12 @@ public class ShapeSwipe : MonoBehaviour {
     {
         if (combinationCell[combinationCell.Count - 1]._X_ != null)
         {
-            X firstX = combinationCell[combinationCell.Count - 1]._X_;
-            int col = firstX.Cell_.column;
-            int row = firstX.Cell_.row;
+            X lastX = combinationCell[combinationCell.Count - 1]._X_;
+            int col = lastX.Cell_.column;
+            int row = lastX.Cell_.row;
             bool isNeighbour = false;
 
-            if (firstX.colourX == currentHitX.colourX)
+            if (lastX.colourX == currentHitX.colourX)
             {
                 isNeighbour = CheckNeighbours(row, col, currentHitX.Cell_);
                 if (combinationCell.Count > 1)
@@ -398,10 +398,10 @@ public class ShapeSwipe : MonoBehaviour {
         GameObject hitObj = _Game.FindObject();
         if (hitObj != null && hitObj.tag == "XB")
         {
-            XBackground tempX = hitObj.GetComponent<XBackground>();
-            if (tempX._X_ != null)
+            XBackground background = hitObj.GetComponent<XBackground>();
+            if (background._X_ != null)
             {
-                return tempX._X_.GetComponent<X>();
+                return background._X_.GetComponent<X>();
             }
         }
 
