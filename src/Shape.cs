@@ -17,10 +17,10 @@ public class Shape
     internal int highestShapeNumSwipes;
 
     /// <summary>
-    /// combNum is stored as given and is not derived from comb's size. rLC becomes the random
+    /// combNum is stored as given and is not derived from comb's size. chance becomes the random
     /// chance.
     /// </summary>
-    internal Shape(ShapeManager.ShapeNumbers name, ShapeManager.direction[,] comb, int combNum, int[] length, int lowest, int highest, int rLC)
+    internal Shape(ShapeManager.ShapeNumbers name, ShapeManager.direction[,] comb, int combNum, int[] length, int lowest, int highest, int chance)
     {
         shapeName = name;
         swipeCombination = comb;
@@ -28,7 +28,7 @@ public class Shape
         combinationLength = length;
         lowestShapeNumSwipes = lowest;
         highestShapeNumSwipes = highest;
-        SetRandomChance(rLC);
+        SetRandomChance(chance);
     }
 
 
@@ -51,9 +51,9 @@ public class Shape
         return randomRangeMax;
     }
 
-    internal void SetRandomRange(int currentValue, int currentValueMax)
+    internal void SetRandomRange(int min, int max)
     {
-        randomRangeMin = currentValue;
-        randomRangeMax = currentValueMax;
+        randomRangeMin = min;
+        randomRangeMax = max;
     }
 }
