@@ -564,10 +564,10 @@ public class ShuffleManager : MonoBehaviour {
                 List<List<GridCell>> availableGridSpaces = new List<List<GridCell>>();
                 bool foundShape = false;
                 List<int> shapesToLookFor = _Xman._ShapeManager_.AvailableShapes.ToList();
-                int lowestVal = _Xman._ShapeManager_.GetLowestValue;
+                int lowestShape = _Xman._ShapeManager_.GetLowestValue;
                 // Sorting on a bool puts the lowest-value shape first. OrderByDescending is
                 // stable, so the other shapes keep their order.
-                shapesToLookFor = shapesToLookFor.OrderByDescending(r => r == lowestVal).ToList();
+                shapesToLookFor = shapesToLookFor.OrderByDescending(r => r == lowestShape).ToList();
                 int index2 = 0;
                 while (!foundShape)
                 {
