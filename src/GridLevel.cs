@@ -88,7 +88,7 @@ public class GridLevel : MonoBehaviour
         string segLvl = "Segments/World" + lvl.worldId + "/Level_" + lvl.worldId + "_" + levelID;
         TextAsset SegmentLevels = Resources.Load(segLvl) as TextAsset;
         // Replaces the empty LevelSegments created in Awake.
-        levelSegments = JsonMapper.ToObject<LevelSegments>(SegmentLevels.ToString()) as LevelSegments;
+        levelSegments = JsonMapper.ToObject<LevelSegments>(SegmentLevels.ToString());
     }
 
     internal GridCell FindCell(int row, int colum)
@@ -108,7 +108,7 @@ public class GridLevel : MonoBehaviour
         RowCount = (int)itemData["RowCount"];
         ColCount = (int)itemData["ColCount"];
 
-        int num = (int)RowCount * (int)ColCount;
+        int cellCount = RowCount * ColCount;
 
 
         array2Da = new int[RowCount, ColCount];
@@ -120,7 +120,7 @@ public class GridLevel : MonoBehaviour
         int bubbleNum = 0;
         int glassTotal = 0;
         int[] glassArr = new int[4];
-        for (int i = 0; i < num; ++i)
+        for (int i = 0; i < cellCount; ++i)
         {
             if (k >= ColCount)
             {
@@ -130,11 +130,11 @@ public class GridLevel : MonoBehaviour
             array2Da[j, k] = (int)itemData["GridStateLevels"][0]["RoundGridVals_0"][i];
 
             // Value 1 counts as a bubble, and 4, 5 and 6 count as glass.
-            if (array2Da[j, k] == 1)
+            if (array2Da[j, k] == (int)XManager.GridStateNumbers.Bubble)
             {
                 bubbleNum++;
             }
-            else if (array2Da[j, k] == 4 || array2Da[j, k] == 5 || array2Da[j, k] == 6)
+            else if (array2Da[j, k] == (int)XManager.GridStateNumbers.Glass_01 || array2Da[j, k] == (int)XManager.GridStateNumbers.Glass_02 || array2Da[j, k] == (int)XManager.GridStateNumbers.Glass_03)
             {
                 // Glass colours are 1-based in the JSON. Anything outside 1..4 throws on glassArr.
                 int col = (int)itemData["GridStateLevels"][0]["RoundGridVals_1"][i] - 1;
@@ -175,12 +175,12 @@ public class GridLevel : MonoBehaviour
         RowCount = (int)itemData["RowCount"];
         ColCount = (int)itemData["ColCount"];
 
-        int num = (int)RowCount * (int)ColCount;
+        int cellCount = RowCount * ColCount;
 
-        int[,] array2Db = new int[RowCount, ColCount];
+        int[,] seedColours = new int[RowCount, ColCount];
         int j = RowCount - 1;
         int k = 0;
-        for (int i = 0; i < num; ++i)
+        for (int i = 0; i < cellCount; ++i)
         {
             if (k >= ColCount)
             {
@@ -188,10 +188,10 @@ public class GridLevel : MonoBehaviour
                 j--;
             }
             // Shifted to 0-based colour indexes, so a 0 in the JSON becomes -1.
-            array2Db[j, k] = (int)itemData["GridStateLevels"][0]["RoundGridVals_1"][i] - 1;
+            seedColours[j, k] = (int)itemData["GridStateLevels"][0]["RoundGridVals_1"][i] - 1;
             k += 1;
         }
-        seedCols = array2Db;
+        seedCols = seedColours;
     }
 
     public void LoadStartingShapes(out int[] shapeOrder)
