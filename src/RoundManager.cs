@@ -97,35 +97,35 @@ public class RoundManager : MonoBehaviour
     {
         int[] hasCols = new int[4];
         int howManyCols = 0;
-        if ((bool)levelInfo.hasColOne)
+        if (levelInfo.hasColOne)
         {
             hasCols[0] = (1);
             howManyCols++;
         }
-        if ((bool)levelInfo.hasColTwo)
+        if (levelInfo.hasColTwo)
         {
             hasCols[1] = (1);
             howManyCols++;
         }
-        if ((bool)levelInfo.hasColThree)
+        if (levelInfo.hasColThree)
         {
             hasCols[2] = (1);
             howManyCols++;
         }
-        if ((bool)levelInfo.hasColFour)
+        if (levelInfo.hasColFour)
         {
             hasCols[3] = (1);
             howManyCols++;
         }
         availableColours = new int[howManyCols];
         // Next free position in availableColours.
-        int methodStartTime = 0;
+        int nextSlot = 0;
         for (int i = 0; i < hasCols.Length; i++)
         {
             if (hasCols[i] == 1)
             {
-                availableColours[methodStartTime] = i;
-                methodStartTime++;
+                availableColours[nextSlot] = i;
+                nextSlot++;
             }
         }
     }
@@ -151,10 +151,10 @@ public class RoundManager : MonoBehaviour
         _XManScript._ShapeManager_.RoundReset();
         int swipeCount = ((LevelStatManager.DefeatConditions)chosenLevel.rounds[currentRound]).swipeCount;
         _RMC._SwipeCounter.SetCounter(swipeCount);
-        _Goal.ObjShow(0, ((LevelStatManager.WinConditions)chosenLevel.rounds[currentRound]).colourTarget1, (bool)chosenLevel.hasColOne, ((LevelStatManager.GlassFeature)chosenLevel.rounds[0]).GetIsInIce(0));
-        _Goal.ObjShow(3, ((LevelStatManager.WinConditions)chosenLevel.rounds[currentRound]).colourTarget4, (bool)chosenLevel.hasColFour, ((LevelStatManager.GlassFeature)chosenLevel.rounds[0]).GetIsInIce(3));
-        _Goal.ObjShow(2, ((LevelStatManager.WinConditions)chosenLevel.rounds[currentRound]).colourTarget3, (bool)chosenLevel.hasColThree, ((LevelStatManager.GlassFeature)chosenLevel.rounds[0]).GetIsInIce(2));
-        _Goal.ObjShow(1, ((LevelStatManager.WinConditions)chosenLevel.rounds[currentRound]).colourTarget2, (bool)chosenLevel.hasColTwo, ((LevelStatManager.GlassFeature)chosenLevel.rounds[0]).GetIsInIce(1));
+        _Goal.ObjShow(0, ((LevelStatManager.WinConditions)chosenLevel.rounds[currentRound]).colourTarget1, chosenLevel.hasColOne, ((LevelStatManager.GlassFeature)chosenLevel.rounds[0]).GetIsInIce(0));
+        _Goal.ObjShow(3, ((LevelStatManager.WinConditions)chosenLevel.rounds[currentRound]).colourTarget4, chosenLevel.hasColFour, ((LevelStatManager.GlassFeature)chosenLevel.rounds[0]).GetIsInIce(3));
+        _Goal.ObjShow(2, ((LevelStatManager.WinConditions)chosenLevel.rounds[currentRound]).colourTarget3, chosenLevel.hasColThree, ((LevelStatManager.GlassFeature)chosenLevel.rounds[0]).GetIsInIce(2));
+        _Goal.ObjShow(1, ((LevelStatManager.WinConditions)chosenLevel.rounds[currentRound]).colourTarget2, chosenLevel.hasColTwo, ((LevelStatManager.GlassFeature)chosenLevel.rounds[0]).GetIsInIce(1));
         _Goal.ArrangeStatues();
 
         string eventName = "StartLevel";
@@ -188,10 +188,10 @@ public class RoundManager : MonoBehaviour
         _XManScript._ShapeManager_.RoundReset();
         int swipeCount = ((LevelStatManager.DefeatConditions)chosenLevel.rounds[currentRound]).swipeCount;
         _RMC._SwipeCounter.SetCounter(swipeCount);
-        _Goal.ObjShow(0, ((LevelStatManager.WinConditions)chosenLevel.rounds[currentRound]).colourTarget1, (bool)chosenLevel.hasColOne, ((LevelStatManager.GlassFeature)chosenLevel.rounds[0]).GetIsInIce(0));
-        _Goal.ObjShow(3, ((LevelStatManager.WinConditions)chosenLevel.rounds[currentRound]).colourTarget4, (bool)chosenLevel.hasColFour, ((LevelStatManager.GlassFeature)chosenLevel.rounds[0]).GetIsInIce(3));
-        _Goal.ObjShow(2, ((LevelStatManager.WinConditions)chosenLevel.rounds[currentRound]).colourTarget3, (bool)chosenLevel.hasColThree, ((LevelStatManager.GlassFeature)chosenLevel.rounds[0]).GetIsInIce(2));
-        _Goal.ObjShow(1, ((LevelStatManager.WinConditions)chosenLevel.rounds[currentRound]).colourTarget2, (bool)chosenLevel.hasColTwo, ((LevelStatManager.GlassFeature)chosenLevel.rounds[0]).GetIsInIce(1));
+        _Goal.ObjShow(0, ((LevelStatManager.WinConditions)chosenLevel.rounds[currentRound]).colourTarget1, chosenLevel.hasColOne, ((LevelStatManager.GlassFeature)chosenLevel.rounds[0]).GetIsInIce(0));
+        _Goal.ObjShow(3, ((LevelStatManager.WinConditions)chosenLevel.rounds[currentRound]).colourTarget4, chosenLevel.hasColFour, ((LevelStatManager.GlassFeature)chosenLevel.rounds[0]).GetIsInIce(3));
+        _Goal.ObjShow(2, ((LevelStatManager.WinConditions)chosenLevel.rounds[currentRound]).colourTarget3, chosenLevel.hasColThree, ((LevelStatManager.GlassFeature)chosenLevel.rounds[0]).GetIsInIce(2));
+        _Goal.ObjShow(1, ((LevelStatManager.WinConditions)chosenLevel.rounds[currentRound]).colourTarget2, chosenLevel.hasColTwo, ((LevelStatManager.GlassFeature)chosenLevel.rounds[0]).GetIsInIce(1));
         _Goal.ArrangeStatues();
     }
 
@@ -203,11 +203,11 @@ public class RoundManager : MonoBehaviour
     {
         Debug.Log("End");
         autoWin();
-        float methodStartTime = 0;
+        float startDelay = 0;
         for (int i = 0; i < winActions.Count; i ++)
         {
-            winActions[i](methodStartTime);
-            methodStartTime += .36f;
+            winActions[i](startDelay);
+            startDelay += .36f;
         }
 
         string eventName = "TutorialComplete";
