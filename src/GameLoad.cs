@@ -91,12 +91,12 @@ public class GameLoad : MonoBehaviour {
         volumeTween = LeanTween.value(gameObject, _audio.volume, 0f, tweenTimeFromAnimation).setOnUpdate(AudioUpdate).id;
     }
 
-    public static void LoadAScene (string sceneName, LoadSceneType scene, System.Action _afterLoad = null)
+    public static void LoadAScene (string sceneName, LoadSceneType loadType, System.Action _afterLoad = null)
     {
-        gLoad.LoadScene(sceneName, scene, _afterLoad);
+        gLoad.LoadScene(sceneName, loadType, _afterLoad);
     }
 
-    void LoadScene (string sceneName, LoadSceneType scene, System.Action _afterLoad = null)
+    void LoadScene (string sceneName, LoadSceneType loadType, System.Action _afterLoad = null)
     {
         // Requests are dropped while a load runs. A null _afterLoad keeps any previously stored
         // action.
@@ -110,15 +110,15 @@ public class GameLoad : MonoBehaviour {
 
             // Only main, end and mainFromEnd are handled. An intro request is dropped and clears
             // LoadingINProgress again.
-            if (scene == LoadSceneType.main)
+            if (loadType == LoadSceneType.main)
             {
                 StartCoroutine(LoadSceneIEnum(sceneName));
             }
-            else if (scene == LoadSceneType.end)
+            else if (loadType == LoadSceneType.end)
             {
                 StartCoroutine(LoadSceneEndIEnum(sceneName));
             }
-            else if (scene == LoadSceneType.mainFromEnd)
+            else if (loadType == LoadSceneType.mainFromEnd)
             {
                 StartCoroutine(LoadSceneEndIEnum(sceneName));
             }
