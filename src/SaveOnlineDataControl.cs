@@ -33,9 +33,9 @@ public class SaveOnlineDataControl : MonoBehaviour
 	public class SavedLevelFlowers
 	{
 		public int[] rank;
-		public SavedLevelFlowers(int[] w)
+		public SavedLevelFlowers(int[] ranks)
 		{
-			this.rank = w;
+			this.rank = ranks;
 		}
 
 		internal void SetLevelStats(int levelNum, int worldNum)
@@ -205,12 +205,12 @@ public class SaveOnlineDataControl : MonoBehaviour
 	/// advances the world, so i = 9 gives world 1, level 1.
 	/// </summary>
 	static Dictionary<string, object> DefaultStars() {
-		Dictionary<string, object> dic = new Dictionary<string, object>();
+		Dictionary<string, object> stars = new Dictionary<string, object>();
 		int worldNum = 0;
 		int levelNum = 0;
 		for (int i = 0; i < 64; i++)
 		{
-			dic.Add(WorldManager.starKeyGen(levelNum, worldNum), new int[] {-1, -1, -1});
+			stars.Add(WorldManager.starKeyGen(levelNum, worldNum), new int[] {-1, -1, -1});
 			levelNum++;
 			if (levelNum >= 8)
 			{
@@ -218,7 +218,7 @@ public class SaveOnlineDataControl : MonoBehaviour
 				worldNum++;
 			}
 		}
-		return dic;
+		return stars;
 	}
 	bool oneTimeDefaultSave = false;
 	bool oneTimeDefaultSaveStar = false;
@@ -392,7 +392,7 @@ public class SaveOnlineDataControl : MonoBehaviour
 					}
 				});
 				reference.Child("users").Child(user.UserId).Child("level").SetValueAsync(l);
-				DatabaseReference r_ref = reference.Child("users").Child(user.UserId).Child("flowers");
+				DatabaseReference flowersRef = reference.Child("users").Child(user.UserId).Child("flowers");
 				for (int w1 = 0; w1 < 8; w1++)
 				{
 					for (int l1 = 0; l1 < 8; l1++)
@@ -401,7 +401,7 @@ public class SaveOnlineDataControl : MonoBehaviour
 						saveFlow.SetLevelStats(l1, w1);
 						string saveStar = JsonUtility.ToJson(saveFlow );
 
-						r_ref.Child("world" + w1).Child("level" + l1)
+						flowersRef.Child("world" + w1).Child("level" + l1)
 						.SetRawJsonValueAsync(saveStar).ContinueWith(task =>
 						{
 							if (task.IsFaulted) Debug.LogError(task.Exception.ToString());
@@ -418,10 +418,10 @@ public class SaveOnlineDataControl : MonoBehaviour
 
 				ToCall();
 			}
-			catch (Exception t)
+			catch (Exception e)
 			{
 				ErrorMessageInstance.ShowErrorMessage("SAVING FAILED");
-				Debug.LogError(t.ToString());
+				Debug.LogError(e.ToString());
 			}
 			finally
 			{
@@ -458,7 +458,7 @@ public class SaveOnlineDataControl : MonoBehaviour
 					reference.Child("users").Child(user.UserId).Child("world").SetValueAsync(w);
 				}
 
-				DatabaseReference r_ref = reference.Child("users").Child(user.UserId).Child("flowers");
+				DatabaseReference flowersRef = reference.Child("users").Child(user.UserId).Child("flowers");
 
 				// saveAll issues 8 × 8 × 3 = 192 separate writes. Otherwise only level l of world
 				// w is written.
@@ -472,7 +472,7 @@ public class SaveOnlineDataControl : MonoBehaviour
 							for (int s = 0; s < 3; s++)
 							{
 							// Each rank entry is stored under its index key "0", "1" or "2".
-							r_ref.Child("world" +wolrd).Child("level" + lev).Child("rank").Child(""+s).SetValueAsync( saveflower[s]);
+							flowersRef.Child("world" +wolrd).Child("level" + lev).Child("rank").Child(""+s).SetValueAsync( saveflower[s]);
 							}
 						}
 					}
@@ -482,7 +482,7 @@ public class SaveOnlineDataControl : MonoBehaviour
 					int[] saveflower = allStars[WorldManager.starKeyGen(l, w)];
 					for (int s = 0; s < 3; s++)
 					{
-					r_ref.Child("world" +w).Child("level" + l).Child("rank").Child(""+s).SetValueAsync( saveflower[s]);
+					flowersRef.Child("world" +w).Child("level" + l).Child("rank").Child(""+s).SetValueAsync( saveflower[s]);
 					}
 				}
 			}
