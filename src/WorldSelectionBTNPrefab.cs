@@ -55,14 +55,14 @@ public class WorldSelectionBTNPrefab : MonoBehaviour
 	/// Call once per button: each call adds another onClick listener to dreamButton, and every
 	/// listener runs DreamButtonPressed.
 	/// </summary>
-	internal void MStart(Button button, string v, Sprite img, int wN, Action<Button, LevelDream> dreamToWatch)
+	internal void MStart(Button button, string numeral, Sprite img, int worldNum, Action<Button, LevelDream> dreamToWatch)
 	{
 
 
-		_WorldText.text = v;
+		_WorldText.text = numeral;
 		_Button = button;
 		worldImage.sprite = img;
-		_Anim.SetInteger("worldNum", wN);
+		_Anim.SetInteger("worldNum", worldNum);
 		_Anim.SetInteger("buttonMode", 0);
 		_dreamToWatch = dreamToWatch;
 		dreamButton.onClick.AddListener(DreamButtonPressed);
@@ -154,14 +154,14 @@ public class WorldSelectionBTNPrefab : MonoBehaviour
 
 			// Maps the star count to a petal index: 1 gives 0, 2 gives 1, and 3 or more gives 2. A
 			// count of zero or below shows the default petals instead.
-			int completenumber = Mathf.Clamp(numberOfStars-1, 0,2);
+			int petalIndex = Mathf.Clamp(numberOfStars-1, 0,2);
 			if(numberOfStars <= 0)
 			{
 				completedPetalsDefault.SetActive(true);
 			}
 			else
 			{
-				completedPetals[completenumber].SetActive(true);
+				completedPetals[petalIndex].SetActive(true);
 			}
 		
 			if(numberOfStars >= 3)
