@@ -173,10 +173,10 @@ public class WorldManager : MonoBehaviour, SavingScript {
     /// Removes itself so a login attempt merges only once. The map is then redrawn for whichever
     /// mode the back button is in.
     /// </summary>
-    void TestLoadedComplete(AfterLoadResult del, Dictionary<string, int[]> ranking) {
+    void TestLoadedComplete(AfterLoadResult result, Dictionary<string, int[]> ranking) {
         Debug.Log("Completed");
         SaveOnlineDataControl.RemoveAfterLoad(TestLoadedComplete);
-        if (del == AfterLoadResult.Success) {
+        if (result == AfterLoadResult.Success) {
             CompareRanking(ranking);
             for (int i = 0; i < _Worlds.Length; i++) {
                 _Worlds[i]._LevelStatM_.LoggedInFromGame();
@@ -231,10 +231,10 @@ public class WorldManager : MonoBehaviour, SavingScript {
 
 
     /// <summary>
-    /// A t of -1 hides every arrow. A col above 0 marks the shown arrow as current progress.
+    /// A shownArrow of -1 hides every arrow. A col above 0 marks the shown arrow as current progress.
     /// ArrowColours needs at least col + 1 entries.
     /// </summary>
-    private void SetArrows(int t = -1, int col = 0)
+    private void SetArrows(int shownArrow = -1, int col = 0)
     {
         bool currentProgress = false;
         if (col > 0)
@@ -243,7 +243,7 @@ public class WorldManager : MonoBehaviour, SavingScript {
         }
         for (int i = 0; i < Arrows.Length; i++)
         {
-            if (t != i)
+            if (shownArrow != i)
             {
                 Arrows[i].Hide(ArrowColours[col]);
             }
@@ -458,8 +458,8 @@ public class WorldManager : MonoBehaviour, SavingScript {
         // The merged star table is only updated and pushed when online user data has loaded;
         // offline wins stay in the level stats alone.
         if (SaveOnlineDataControl.HasLoadedUserData) {
-            int[] len = world._LevelStatM_.levels_[selectedLevelNum].starValue.ToArray();
-            collectedStars[starKeyGen(selectedLevelNum, world.WorldNum)] = len;
+            int[] stars = world._LevelStatM_.levels_[selectedLevelNum].starValue.ToArray();
+            collectedStars[starKeyGen(selectedLevelNum, world.WorldNum)] = stars;
             saveLevelOnline(world.WorldNum, selectedLevelNum, collectedStars, false);
         }
         // A WorldProgress of 8 means all eight levels are done. Worlds 0 to 6 unlock their
@@ -551,9 +551,9 @@ public class WorldManager : MonoBehaviour, SavingScript {
         GameLoad.LoadAScene("End-Narrative", GameLoad.LoadSceneType.end);
     }
 
-    void SetLevelGraphics(WorldBtnMode defaultL = WorldBtnMode.Level) {
+    void SetLevelGraphics(WorldBtnMode mode = WorldBtnMode.Level) {
         for (int i = 0; i < _Worlds.Length; i++) {
-            _Worlds[i].World_LevelOpen(defaultL, selectedWorld._LevelStatM_);
+            _Worlds[i].World_LevelOpen(mode, selectedWorld._LevelStatM_);
         }
     }
 
