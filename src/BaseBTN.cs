@@ -8,17 +8,17 @@ public class BaseBTN : MonoBehaviour
     [SerializeField] protected Button _btn;
     [SerializeField] protected Animator _Anim;
 
-    Action method1;
-    Action method2;
+    Action worldAction;
+    Action levelAction;
     
 
     protected WorldManager.WorldBtnMode mode;
-    internal void MStart(Action act1,Action act2)
+    internal void MStart(Action onWorld,Action onLevel)
     {
         // Each call adds another listener, so calling MStart twice makes one click fire "Pressed"
         // twice.
-        method1 = act1;
-        method2 = act2;
+        worldAction = onWorld;
+        levelAction = onLevel;
         _btn.onClick.AddListener(ButtonClicked);
 
     }
@@ -27,7 +27,7 @@ public class BaseBTN : MonoBehaviour
     void ButtonClicked()
     {
         _Anim.SetTrigger("Pressed");
-        if (mode == WorldManager.WorldBtnMode.World) method1(); else if (mode == WorldManager.WorldBtnMode.Level) method2();
+        if (mode == WorldManager.WorldBtnMode.World) worldAction(); else if (mode == WorldManager.WorldBtnMode.Level) levelAction();
 
     }
 
