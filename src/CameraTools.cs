@@ -20,17 +20,13 @@ public class CameraTools : MonoBehaviour
     {
         // The screen point keeps its z, which is depth from the perspective camera.
         // ScreenToWorldPoint then uses it as distance from the orthographic camera.
-        Vector3 pos3 = _PerspCam_.WorldToScreenPoint(position);
-        Vector3 pos2D = _OrthCam_.ScreenToWorldPoint(pos3);
-
-        return pos2D;
+        Vector3 screenPoint = _PerspCam_.WorldToScreenPoint(position);
+        return _OrthCam_.ScreenToWorldPoint(screenPoint);
     }
 
     internal static Vector3 OrthToPersp(Vector3 position)
     {
-        Vector3 pos3 = _OrthCam_.WorldToScreenPoint(position);
-        Vector3 pos2D = _PerspCam_.ScreenToWorldPoint(pos3);
-
-        return pos2D;
+        Vector3 screenPoint = _OrthCam_.WorldToScreenPoint(position);
+        return _PerspCam_.ScreenToWorldPoint(screenPoint);
     }
 }
