@@ -138,8 +138,7 @@ public class CannonFire : MonoBehaviour
                 _RuyaAnim.SetInteger("ThrowStrength", -1);
             }
         }
-        int rand = Random.Range(0, 2);
-        _RuyaAnim.SetInteger("faceThrow", rand);
+        _RuyaAnim.SetInteger("faceThrow", Random.Range(0, 2));
         _RuyaAnim.SetTrigger("headMove");
         _RuyaAnim.SetTrigger("Throw");
         launcher._rigidBody.isKinematic = false;
@@ -192,7 +191,7 @@ public class CannonFire : MonoBehaviour
     /// </summary>
     float AngleBetweenVector2(Vector2 vec1, Vector2 vec2)
     {
-        Vector3 vec2Sub = vec2 - vec1;
-        return Vector3.Angle(Vector3.down, vec2Sub);
+        Vector3 direction = vec2 - vec1;
+        return Vector3.Angle(Vector3.down, direction);
     }
 }
