@@ -70,26 +70,26 @@ public class CellRotation : MonoBehaviour
         int XsInGame = 0;
         for (int i = 0; i < cellsToMove.Count; i++)
         {
-            Xholders _X = new Xholders();
+            Xholders holder = new Xholders();
             if (cellsToMove[i].inUse == true)
             {
                 // Cancels the seed's own tweens so only MoveXsToPosition moves it.
                 LeanTween.cancel(cellsToMove[i]._X_.gameObject);
                 
-                _X._x = cellsToMove[i]._X_;
-                _X.isAvailable = true;
-                _X.currentCell = cellsToMove[i];
-                _X.gridNum = i;
+                holder._x = cellsToMove[i]._X_;
+                holder.isAvailable = true;
+                holder.currentCell = cellsToMove[i];
+                holder.gridNum = i;
                 XsInGame++;
             }
             else
             {
-                _X._x = null;
-                _X.isAvailable = false;
-                _X.currentCell = null;
-                _X.gridNum = i;
+                holder._x = null;
+                holder.isAvailable = false;
+                holder.currentCell = null;
+                holder.gridNum = i;
             }
-            XsToMove.Add(_X);
+            XsToMove.Add(holder);
         }
         X[] _Xs = new X[XsInGame];
         int index = 0;
@@ -358,10 +358,10 @@ public class CellRotation : MonoBehaviour
                 newNum -= cellsToMove.Count;
             }
             // Xholders is a struct, so the edited copy must be written back.
-            Xholders trolly = XsToMove[i];
+            Xholders holder = XsToMove[i];
             
-            trolly.newGridNum = newNum;
-            XsToMove[i] = trolly;
+            holder.newGridNum = newNum;
+            XsToMove[i] = holder;
         }
         XsToMove.OrderBy(r => r.newGridNum);
         for (int i = 0; i < XsToMove.Count; i++)
