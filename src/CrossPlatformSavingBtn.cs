@@ -21,11 +21,11 @@ public class CrossPlatformSavingBtn : MonoBehaviour
         }
     }
 
-    void Loaded(AfterLoadResult del, Dictionary<string, int[]> ranking)
+    void Loaded(AfterLoadResult result, Dictionary<string, int[]> ranking)
     {
         // Only Success sets the buttons and unsubscribes. Other results keep the callback, so a
         // later complete load still updates them.
-        if (del == AfterLoadResult.Success)
+        if (result == AfterLoadResult.Success)
         {
             SetButtons();
             SaveOnlineDataControl.RemoveAfterLoad(Loaded);
