@@ -6,7 +6,7 @@ public class DynamicBackground : MonoBehaviour
 {
 
     public List<RectTransform> moodRects;
-    float rotationsPerMinute = 8f;
+    float degreesPerSecond = 8f;
 
     void Start()
     {
@@ -28,7 +28,7 @@ public class DynamicBackground : MonoBehaviour
     void Update()
     {
         // Turns 8° per second, a full turn in 45 s.
-        transform.Rotate(0f, 0f, rotationsPerMinute * Time.deltaTime);
+        transform.Rotate(0f, 0f, degreesPerSecond * Time.deltaTime);
     }
 
     void ChangeBackground()
