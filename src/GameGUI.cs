@@ -132,7 +132,7 @@ public class GameGUI : MonoBehaviour {
             
             // World and restart buttons are offered only in game, with the round ready and no
             // level end running.
-            if (GameMScript.MENUSTATE == 1 && _Game.RoundReady  && !_RM.IsInEndProcess)
+            if (GameMScript.MENUSTATE == GameManager.INGAME && _Game.RoundReady  && !_RM.IsInEndProcess)
             {
                 worldBtn.gameObject.SetActive(true);
                 restartBtn.gameObject.SetActive(true);
