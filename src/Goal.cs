@@ -114,12 +114,12 @@ public class Goal : MonoBehaviour
         }
     }
 
-    internal void UpdateGoalText(int val)
+    internal void UpdateGoalText(int goalNum)
     {
         // Once the count reaches zero, further hits are ignored, so the complete trigger fires
         // only once.
-        if (_Goals[val].MaxGoal > 0)
-            _Goals[val].UpdateGoalValue(-1);
+        if (_Goals[goalNum].MaxGoal > 0)
+            _Goals[goalNum].UpdateGoalValue(-1);
     }
 
     internal void ColourIceComplete(int col)
@@ -129,24 +129,24 @@ public class Goal : MonoBehaviour
 
     internal bool isComplete()
     {
-        int temp = 0;
+        int completeCount = 0;
         for (int i = 0; i < _Goals.Length; ++i)
         {
             if (!_Goals[i].isAciveInGame)
             {
-                temp++;
+                completeCount++;
             }
             else
             {
                 if (_Goals[i].MaxGoal <= 0 || _Goals[i].colorComplete)
                 {
-                    temp++;
+                    completeCount++;
                 }
             }
         }
         // Exactly four goals must each be inactive, at zero, or colour-complete. Ice state is not
         // checked. Tutorial levels never finish through this check.
-        if (temp == 4 && !Game.IsPlayingTutorial)
+        if (completeCount == 4 && !Game.IsPlayingTutorial)
         {
             return true;
         }
