@@ -19,10 +19,10 @@ public class QuoteManager : MonoBehaviour {
 	}
 	public CanvasGroup[] hideCanvasGroups;
 	public float HideCanvasTime;
-	Quotes FindQuote(int lN, int wN) {
+	Quotes FindQuote(int levelNum, int worldNum) {
 		for (int i = 0; i < _Quotes.Length; i++) {
 			if(_Quotes[i].playFromID == false)
-			if (_Quotes [i].worldNum == wN && _Quotes [i].levelNum == lN) {
+			if (_Quotes [i].worldNum == worldNum && _Quotes [i].levelNum == levelNum) {
 				return _Quotes [i];
 			}
 		}
@@ -37,12 +37,12 @@ public class QuoteManager : MonoBehaviour {
 		}
 		return null;
 	}
-	internal IEnumerator CheckDoQuote (int lN = -1, int wN = -1, string id = "null") {
+	internal IEnumerator CheckDoQuote (int levelNum = -1, int worldNum = -1, string id = "null") {
 		Quotes quote = null;
 		if (debugShowQuotes) {
 			if (id == "null") {
 				yield return new WaitForSeconds (beforeQuotePause);
-				quote = FindQuote (lN, wN);
+				quote = FindQuote (levelNum, worldNum);
 			}else {
 				quote = FindQuote (id);
 			}
