@@ -32,17 +32,17 @@ public class Ruya_Points : MonoBehaviour {
         return null;
     }
     private RuyaFlower FindAvailableFlowerOnHorn() {
-        List<RuyaFlower> f = new List<RuyaFlower>();
+        List<RuyaFlower> flowersOnHorn = new List<RuyaFlower>();
         for (int i = 0; i < _ActiveActiveFlowers.Count; i++) {
             if (_ActiveActiveFlowers[i].isOnHorn) {
-                f.Add(_ActiveActiveFlowers[i]);
+                flowersOnHorn.Add(_ActiveActiveFlowers[i]);
             }
         }
         // Random.Range with ints excludes the max. The draw happens before the count check, but
         // its result is only used when the list is non-empty.
-        int number = Random.Range(0, f.Count);
-        if (f.Count > 0) {
-            return f[number];
+        int number = Random.Range(0, flowersOnHorn.Count);
+        if (flowersOnHorn.Count > 0) {
+            return flowersOnHorn[number];
         }
         return null;
     }
@@ -136,9 +136,9 @@ public class Ruya_Points : MonoBehaviour {
             return n_Flower;
 
         }
-        List<RuyaFlower> l = _ActiveActiveFlowers.Where(r => r.isOnHorn).ToList();
-        index = Random.Range(0, l.Count);
-        n_Flower = l[index];
+        List<RuyaFlower> flowersOnHorn = _ActiveActiveFlowers.Where(r => r.isOnHorn).ToList();
+        index = Random.Range(0, flowersOnHorn.Count);
+        n_Flower = flowersOnHorn[index];
         return n_Flower;
 
     }
