@@ -10,12 +10,12 @@ public class RuyaTapLogic : StateMachineBehaviour
     private static int previousTap = -1;
     override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
 
-        List<int> random = new List<int>();
+        List<int> candidates = new List<int>();
         for (int i = 0; i<5; i++)
             if (i != previousTap)
-                random.Add(i);
-        StaticGameTools.Shuffle(random);
-        animator.SetInteger("tapped", random[0]);
-        previousTap = random[0];
+                candidates.Add(i);
+        StaticGameTools.Shuffle(candidates);
+        animator.SetInteger("tapped", candidates[0]);
+        previousTap = candidates[0];
     }
 }
