@@ -48,9 +48,9 @@ public class Score : MonoBehaviour {
 
 	void AddScores() {
 		for (int i = 0; i < particles.Length; i++) {
-			GameObject temp = (GameObject) Instantiate (particlesPop, Vector3.zero, Quaternion.identity, particleParent);
-			particles [i] = temp.GetComponent<ParticleScript> ();
-			temp.SetActive (false);
+			GameObject particleObject = Instantiate (particlesPop, Vector3.zero, Quaternion.identity, particleParent);
+			particles [i] = particleObject.GetComponent<ParticleScript> ();
+			particleObject.SetActive (false);
 		}
 	}
 
