@@ -17,11 +17,11 @@ public class SeedThrowManager : MonoBehaviour
         int i = 0;
         // Sized to all children, then cut to the SeedThrow-tagged ones that fill it from index 0.
         Launchers = new Launcher[launcherParent.childCount];
-        foreach (Transform _F in launcherParent)
+        foreach (Transform child in launcherParent)
         {
-            if (_F.tag == "SeedThrow")
+            if (child.tag == "SeedThrow")
             {
-                Launchers[i] = _F.GetComponent<Launcher>();
+                Launchers[i] = child.GetComponent<Launcher>();
                 Launchers[i].MStart();
                 i++;
             }
