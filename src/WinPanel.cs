@@ -43,7 +43,6 @@ public class WinPanel : MonoBehaviour
     {
         _Anim.SetBool("Show", false);
         _Anim.SetInteger("Stars", 1);
-        Vector3 newpos = new Vector3(transform.position.x, defaultPos, transform.position.z);
-        transform.position = newpos;
+        transform.position = new Vector3(transform.position.x, defaultPos, transform.position.z);
     }
 }
