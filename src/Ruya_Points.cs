@@ -99,9 +99,9 @@ public class Ruya_Points : MonoBehaviour {
         _inActiveFlowers = new List<RuyaFlower>();
         _ActiveActiveFlowers = new List<RuyaFlower>();
         int i = 0;
-        foreach (RectTransform _F in _FlowerHolder) {
-            if (_F.tag == "HornFlower") {
-              _inActiveFlowers.Add(_F.GetComponent<RuyaFlower>());
+        foreach (RectTransform child in _FlowerHolder) {
+            if (child.tag == "HornFlower") {
+              _inActiveFlowers.Add(child.GetComponent<RuyaFlower>());
                 _inActiveFlowers[i].MStart();
                 _inActiveFlowers[i].SetParent(this, _RuyaMenu.Flowers[i]);
                 i++;
@@ -112,9 +112,9 @@ public class Ruya_Points : MonoBehaviour {
         i = 0;
         // Sized to all children, while only FlowerFall-tagged ones fill it from index 0.
         _FlowerFalls = new FlowerRigidBody[_FlowerFallHolder.childCount];
-        foreach (RectTransform _F in _FlowerFallHolder) {
-            if (_F.tag == "FlowerFall") {
-                _FlowerFalls[i] = _F.GetComponent<FlowerRigidBody>();
+        foreach (RectTransform child in _FlowerFallHolder) {
+            if (child.tag == "FlowerFall") {
+                _FlowerFalls[i] = child.GetComponent<FlowerRigidBody>();
                 _FlowerFalls[i].MStart();
                 i++;
             }
