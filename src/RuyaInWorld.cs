@@ -73,13 +73,13 @@ public class RuyaInWorld : RUYA
                 flowers[i].ShowFlower();
     }
 
-    List<RuyaFlowerInMenu> FindRandomFlowers(ref int i)
+    List<RuyaFlowerInMenu> FindRandomFlowers(ref int wave)
     {
         List<RuyaFlowerInMenu> FlowerList = new List<RuyaFlowerInMenu>();
         int flowersToShow;
         // Integer division happens before rounding: 10 flowers give waves of 2, 2 and 2, and the
         // last wave takes all that remain.
-        if (i < (numberOfWinJumps-1))
+        if (wave < (numberOfWinJumps-1))
         {
             flowersToShow = Mathf.RoundToInt(flowers.Length / (numberOfWinJumps));
         }
@@ -95,7 +95,7 @@ public class RuyaInWorld : RUYA
             }
         }
         StaticGameTools.Shuffle<RuyaFlowerInMenu>(FlowerList);
-        if(i<(numberOfWinJumps-1))
+        if(wave<(numberOfWinJumps-1))
         {
             int range = Mathf.RoundToInt(flowers.Length / (numberOfWinJumps));
             FlowerList.RemoveRange(range, FlowerList.Count - range);
