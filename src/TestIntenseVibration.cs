@@ -49,11 +49,11 @@ public class TestIntenseVibration : MonoBehaviour {
         GUILayout.Space(25);
 
         if (GUILayout.Button("Vibrate Pattern", GUILayout.MaxHeight(50))) {
-            long g = 70;
-            long s = 20;
-            long w = 30;
-            // Pauses (w) alternate with long (g) or short (s) pulses.
-            long[] pattern = new long[] { w, g, w, g, w, g, w, s, w, s, w, g, w, g, w, g };
+            long longPulse = 70;
+            long shortPulse = 20;
+            long pause = 30;
+            // Pauses alternate with long or short pulses.
+            long[] pattern = new long[] { pause, longPulse, pause, longPulse, pause, longPulse, pause, shortPulse, pause, shortPulse, pause, longPulse, pause, longPulse, pause, longPulse };
             IntenseVibration.Instance.Vibrate(pattern, -1);
         }
 
