@@ -86,7 +86,7 @@ public class ShapeManager : MonoBehaviour {
 	}
 
     public int shapeColour;
-    private bool[] shapesNotAllowed = new bool[7] {
+    private bool[] shapesAllowed = new bool[7] {
         true,
         true,
         true,
@@ -418,7 +418,7 @@ public class ShapeManager : MonoBehaviour {
     /// </summary>
     public void DisableShape(int shape)
     {
-        shapesNotAllowed[shape] = false;
+        shapesAllowed[shape] = false;
     }
 
     /// <summary>
@@ -458,7 +458,7 @@ public class ShapeManager : MonoBehaviour {
             for (int i = 0; i < _Shapes[id].numberOfCombination; i++)
             {
                 // With this entry false, no row can match, and the result is false.
-                if (shapesNotAllowed[id])
+                if (shapesAllowed[id])
                 {
                     if (tc)
                     {
@@ -576,16 +576,16 @@ public class ShapeManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Sets shapesNotAllowed entries 0–6 back to true.
+    /// Sets shapesAllowed entries 0–6 back to true.
     /// </summary>
     public void RoundReset()
     {
-        shapesNotAllowed[0] = true;
-        shapesNotAllowed[1] = true;
-        shapesNotAllowed[2] = true;
-        shapesNotAllowed[3] = true;
-        shapesNotAllowed[4] = true;
-        shapesNotAllowed[5] = true;
-        shapesNotAllowed[6] = true;
+        shapesAllowed[0] = true;
+        shapesAllowed[1] = true;
+        shapesAllowed[2] = true;
+        shapesAllowed[3] = true;
+        shapesAllowed[4] = true;
+        shapesAllowed[5] = true;
+        shapesAllowed[6] = true;
     }
 }

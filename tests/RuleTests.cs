@@ -18,7 +18,7 @@ public class RuleTests
         play.Do("wait 6", "click 0", "wait 2", "click 0", "wait 12");
         ShapeManager shapes = Object.FindObjectOfType<ShapeManager>();
         var target = (List<int>)Inspector.Get(shapes, "_nextShape");
-        Inspector.Set(shapes, "shapesNotAllowed", new[] { true, true, true, true, true, true, true });
+        Inspector.Set(shapes, "shapesAllowed", new[] { true, true, true, true, true, true, true });
         var right = new Dictionary<ShapeManager.ShapeNumbers, List<D>>
         {
             { ShapeManager.ShapeNumbers.Square, Path(D.right, D.down, D.left, D.up) },
@@ -42,7 +42,7 @@ public class RuleTests
         Assert.False(shapes.CheckingTheShape(Path(D.down, D.right, D.down), new List<GridCell>()), "a Z is no L");
         target[0] = (int)ShapeManager.ShapeNumbers.ThreeLine;
         Assert.False(shapes.CheckingTheShape(Path(D.up, D.left), new List<GridCell>()), "a bend is no line");
-        Inspector.Set(shapes, "shapesNotAllowed", new[] { true, true, true, true, true, true, false });
+        Inspector.Set(shapes, "shapesAllowed", new[] { true, true, true, true, true, true, false });
         Assert.False(shapes.CheckingTheShape(Path(D.up, D.up), new List<GridCell>()), "a shape left out of the level never matches");
     }
 
