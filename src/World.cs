@@ -195,9 +195,9 @@ public class World : MonoBehaviour, SavingScript
         _BTNPrefab.ShowLevel();
     }
 
-    internal void ShowLWorld()
+    internal void ShowWorld()
     {
-        _BTNPrefab.ShowLWorld();
+        _BTNPrefab.ShowWorld();
     }
 
     internal void JustCompleted()

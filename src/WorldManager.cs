@@ -622,7 +622,7 @@ public class WorldManager : MonoBehaviour, SavingScript {
         yield return new WaitForSeconds(timeFromLevelToWorld);
         if (!AfterPurchase) {
             for (int i = 0; i < _Worlds.Length; i++) {
-                _Worlds[i].ShowLWorld();
+                _Worlds[i].ShowWorld();
             }
         }
         yield return new WaitForSeconds(0.5f);

@@ -244,7 +244,7 @@ public class WorldSelectionBTNPrefab : MonoBehaviour
 		_Anim.SetTrigger("ShowLevel");
 	}
 
-	internal void ShowLWorld()
+	internal void ShowWorld()
 	{
 		_Anim.SetTrigger("ShowWorld");
 	}
