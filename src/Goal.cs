@@ -33,9 +33,9 @@ public class Goal : MonoBehaviour
 
     internal int GetRemainingGoals(int goalNum)
     {
-        // MaxGoal counts down as goals are met, so this is the number still needed, not the
+        // RemainingGoal counts down as goals are met, so this is the number still needed, not the
         // level's starting target.
-        return _Goals[goalNum].MaxGoal;
+        return _Goals[goalNum].RemainingGoal;
     }
 
     public void ArrangeStatues()
@@ -118,7 +118,7 @@ public class Goal : MonoBehaviour
     {
         // Once the count reaches zero, further hits are ignored, so the complete trigger fires
         // only once.
-        if (_Goals[goalNum].MaxGoal > 0)
+        if (_Goals[goalNum].RemainingGoal > 0)
             _Goals[goalNum].UpdateGoalValue(-1);
     }
 
@@ -138,7 +138,7 @@ public class Goal : MonoBehaviour
             }
             else
             {
-                if (_Goals[i].MaxGoal <= 0 || _Goals[i].colorComplete)
+                if (_Goals[i].RemainingGoal <= 0 || _Goals[i].colorComplete)
                 {
                     completeCount++;
                 }

@@ -3,14 +3,14 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// MaxGoal decides completion, while temptGoal only drives the visible number during the wobble
+/// RemainingGoal decides completion, while temptGoal only drives the visible number during the wobble
 /// animation.
 /// </summary>
 public class GoalCounter : MonoBehaviour
 {
     public Animator _AnimNew;
     public Text goalText;
-    int maxGoal;
+    int remainingGoal;
     int temptGoal;
 
     public bool colorComplete;
@@ -25,15 +25,15 @@ public class GoalCounter : MonoBehaviour
     [SerializeField]
     PlaySoundChild _soundChild;
 
-    public int MaxGoal
+    public int RemainingGoal
     {
         get
         {
-            return maxGoal;
+            return remainingGoal;
         }
         private set
         {
-            this.maxGoal = value;
+            this.remainingGoal = value;
         }
     }
 
@@ -41,7 +41,7 @@ public class GoalCounter : MonoBehaviour
 
     public void SetGoalValue(int value)
     {
-        MaxGoal = value;
+        RemainingGoal = value;
         temptGoal = value;
         if (Game.IsPlayingTutorial)
         {
@@ -53,17 +53,17 @@ public class GoalCounter : MonoBehaviour
 
         }
         tutComplete = false;
-        goalText.text = MaxGoal.ToString();
+        goalText.text = RemainingGoal.ToString();
     }
 
     internal void UpdateGoalValue(int val)
     {
         if (isAciveInGame)
         {
-            MaxGoal += val;
+            RemainingGoal += val;
 
             // Tutorial counters never complete here. ActivateTutorialWin handles them.
-            if (MaxGoal <= 0 && !Game.IsPlayingTutorial)
+            if (RemainingGoal <= 0 && !Game.IsPlayingTutorial)
             {
                 _AnimNew.SetTrigger("complete");
                 _AnimNew.SetBool("isObj", false);
@@ -160,7 +160,7 @@ public class GoalCounter : MonoBehaviour
         iceComplete = true;
         colorComplete = true;
 
-        if (isAciveInGame && iceComplete && MaxGoal >= 0 && !tutComplete)
+        if (isAciveInGame && iceComplete && RemainingGoal >= 0 && !tutComplete)
         {
             // tutComplete stops a second win after CompleteOne already fired ActivateTutorialWin.
             Invoke("ActivateTutorialWin", time);
