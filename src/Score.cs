@@ -89,10 +89,10 @@ public class Score : MonoBehaviour {
 
 	ParticleScript FindAvailableParticles() {
 		for (int i = 0; i < particles.Length; i++) {
-			ParticleScript temp = particles [i];
+			ParticleScript particle = particles [i];
 
-			if (temp.isActive == false)
-				return temp;
+			if (particle.isActive == false)
+				return particle;
 		}
 		return null;
 	}
