@@ -1347,15 +1347,15 @@ public class XManager : MonoBehaviour
         int count = 0;
         for (int i = 0; i < _XFromCannon.Length; i++)
         {
-            X slideCritter = _XFromCannon[i].GetComponent<X>();
+            X critter = _XFromCannon[i].GetComponent<X>();
             // hasShot marks a critter as taken, so neither this method nor FindNextAvailableX
             // hands it out again. Slots stay null if the pool runs short.
-            if (!slideCritter.isActive && !slideCritter.hasShot)
+            if (!critter.isActive && !critter.hasShot)
             {
-                SetXValues(slideCritter);
-                array[count] = slideCritter;
-                slideCritter.hasShot = true;
-                slideCritter.isActive = true;
+                SetXValues(critter);
+                array[count] = critter;
+                critter.hasShot = true;
+                critter.isActive = true;
                 count++;
                 if (count >= numberOfColums)
                     break;
