@@ -42,12 +42,12 @@ public class RoundManager : MonoBehaviour
     internal bool FromRestart;
     public PlaySoundChild playSoundChildSFX;
     /// <summary>
-    /// v indexes the compact list built by DefineStats, so it must be below
+    /// The index is into the compact list built by DefineStats, so it must be below
     /// AvailableColours.Length. The result is the colour's slot, 0 to 3.
     /// </summary>
-    internal int GetColour(int v)
+    internal int GetColour(int index)
     {
-        return availableColours[v];
+        return availableColours[index];
     }
 
     public int CurrentRound { get => currentRound; }

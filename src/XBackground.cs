@@ -294,16 +294,16 @@ public class XBackground : MonoBehaviour
         yield return null;
     }
 
-    internal void SetGridState(int v)
+    internal void SetGridState(int gridState)
     {
         // Only state 1 sets hasBubble. Other states leave the flag as it is.
-        if (v == (int)XManager.GridStateNumbers.Bubble)
+        if (gridState == (int)XManager.GridStateNumbers.Bubble)
         {
             hasBubble = true;
             animator.SetTrigger("HasBubble");
         }
-        _GridCell.gridState = v;
-        animator.SetInteger("CellType", v);
+        _GridCell.gridState = gridState;
+        animator.SetInteger("CellType", gridState);
         
            
 
@@ -311,7 +311,7 @@ public class XBackground : MonoBehaviour
         // A value outside the gridStates range hides every child.
         for (int i = 0; i < gridStates.Length; i++)
         {
-            if(v == i)
+            if(gridState == i)
             {
                 gridStates[i].gameObject.SetActive(true);
             }
